@@ -93,7 +93,7 @@ namespace ASADedicatedManager
                     try
                     {
                         // Effectuer l'appel à l'endpoint Logout
-                        var response = await client.PostAsync("https://api.authservice.example/api/Auth/logout", null);
+                        var response = await client.PostAsync($"{Settings.Default.AuthServiceUrl}/api/Auth/logout", null);
 
                         if (response.IsSuccessStatusCode)
                         {
@@ -168,7 +168,7 @@ namespace ASADedicatedManager
                 {
                     try
                     {
-                        var response = await client.PostAsync("https://api.authservice.example/api/Auth/login", content);
+                        var response = await client.PostAsync($"{Settings.Default.AuthServiceUrl}/api/Auth/login", content);
                         var responseString = await response.Content.ReadAsStringAsync();
 
                         // Debugging: Output the response
@@ -208,7 +208,7 @@ namespace ASADedicatedManager
                                         ForceLogin = true
                                     });
                                     var contentForce = new StringContent(forceLoginData, Encoding.UTF8, "application/json");
-                                    var forceResponse = await client.PostAsync("https://api.authservice.example/api/Auth/login", contentForce);
+                                    var forceResponse = await client.PostAsync($"{Settings.Default.AuthServiceUrl}/api/Auth/login", contentForce);
                                     var forceResponseString = await forceResponse.Content.ReadAsStringAsync();
 
                                     if (forceResponse.IsSuccessStatusCode)
@@ -249,13 +249,13 @@ namespace ASADedicatedManager
                                                     SessionId = Settings.Default.SessionId
                                                 };
                                                 var logoutContent = new StringContent(JsonConvert.SerializeObject(logoutRequest), Encoding.UTF8, "application/json");
-                                                var logoutResponse = await client.PostAsync("https://api.authservice.example/api/Auth/logout", logoutContent);
+                                                var logoutResponse = await client.PostAsync($"{Settings.Default.AuthServiceUrl}/api/Auth/logout", logoutContent);
 
                                                 if (logoutResponse.IsSuccessStatusCode)
                                                 {
                                                     // The same contentForce object is posted a second
                                                     // time after the logout.
-                                                    var retryForceResponse = await client.PostAsync("https://api.authservice.example/api/Auth/login", contentForce);
+                                                    var retryForceResponse = await client.PostAsync($"{Settings.Default.AuthServiceUrl}/api/Auth/login", contentForce);
                                                     var retryForceResponseString = await retryForceResponse.Content.ReadAsStringAsync();
 
                                                     if (retryForceResponse.IsSuccessStatusCode)
@@ -309,7 +309,7 @@ namespace ASADedicatedManager
                                         SessionId = Settings.Default.SessionId
                                     };
                                     var logoutContent = new StringContent(JsonConvert.SerializeObject(logoutRequest), Encoding.UTF8, "application/json");
-                                    var logoutResponse = await client.PostAsync("https://api.authservice.example/api/Auth/logout", logoutContent);
+                                    var logoutResponse = await client.PostAsync($"{Settings.Default.AuthServiceUrl}/api/Auth/logout", logoutContent);
 
                                     if (logoutResponse.IsSuccessStatusCode)
                                     {
@@ -320,7 +320,7 @@ namespace ASADedicatedManager
                                             ForceLogin = true
                                         });
                                         var contentForce = new StringContent(forceLoginData, Encoding.UTF8, "application/json");
-                                        var forceResponse = await client.PostAsync("https://api.authservice.example/api/Auth/login", contentForce);
+                                        var forceResponse = await client.PostAsync($"{Settings.Default.AuthServiceUrl}/api/Auth/login", contentForce);
                                         var forceResponseString = await forceResponse.Content.ReadAsStringAsync();
 
                                         if (forceResponse.IsSuccessStatusCode)
@@ -635,7 +635,7 @@ namespace ASADedicatedManager
 
                 using (var client = new HttpClient())
                 {
-                    var response = await client.PostAsync("https://api.authservice.example/api/Auth/resend-activation-email", content);
+                    var response = await client.PostAsync($"{Settings.Default.AuthServiceUrl}/api/Auth/resend-activation-email", content);
 
                     if (response.IsSuccessStatusCode)
                     {

@@ -317,9 +317,6 @@ namespace ASADedicatedManager
             }
         }
 
-        private Dictionary<TextBlock, UIElement> labelControlDictionary = new Dictionary<TextBlock, UIElement>();
-        private List<TextBlock> foundItems = new List<TextBlock>();
-        private int currentIndex = -1;
 
         private void UpdateLabelControlDictionary()
         {
@@ -587,7 +584,6 @@ namespace ASADedicatedManager
 
 
         public event PropertyChangedEventHandler PropertyChanged;
-        private ObservableCollection<string> _times;
         private string _selectedTime;
         public ObservableCollection<string> Times
         {
