@@ -28,9 +28,7 @@ using System.Windows.Threading;
 using System.ComponentModel;
 using System.Net.NetworkInformation;
 using System.Collections.ObjectModel;
-using ASADedicatedManager.Discord;
 using Microsoft.Extensions.Logging;
-using Logger = Common.Logger;
 using System.Media;
 using Path = System.IO.Path;
 using Application = System.Windows.Application;
@@ -777,7 +775,7 @@ namespace ASADedicatedManager
                     // console does not hold up the countdown.
                     _ = Task.Run(async () =>
                     {
-                        await ProcessRconMessageAsync(minute, usesAdvancedShutdownMessage: false);
+                        await ProcessRconMessageAsync(minute, isFromButton: false);
                     });
                     BasicnotifiedMinutes.Remove(minute);
                 }

@@ -13,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Threading;
 using CoreRCON;
-using CoreRCON.Packets;
 using CoreRCON.Parsers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -20,7 +20,6 @@ using System.Diagnostics;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
-using ASADedicatedManager.Resources;
 using System.CodeDom;
 
 namespace ASADedicatedManager

@@ -1,7 +1,6 @@
 using ASADedicatedManager.Properties;
 using CoreRCON;
 using CoreRCON.Parsers.Standard;
-using INIFileParser;
 using Microsoft.VisualBasic;
 using Microsoft.Win32;
 using Microsoft.Win32.TaskScheduler;

@@ -1,4 +1,3 @@
-using ASADedicatedManager.BanList;
 using Discord;
 using Microsoft.Win32;
 using Newtonsoft.Json;

@@ -19,12 +19,10 @@ using Discord.Rest;
 using Discord.WebSocket;
 using IniParser;
 using IniParser.Model;
-using IWshRuntimeLibrary;
 using Markdig;
 using Microsoft.VisualBasic.Devices;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using WMPLib;
 using File = System.IO.File;
 using Task = System.Threading.Tasks.Task;
 

@@ -1,7 +1,6 @@
-using ArkServerManager.Helpers;
+using CommunityToolkit.Mvvm.Input;
 using CoreRCON;
 using CoreRCON.Parsers.Standard;
-using ENSHROUDEDSERVERMANAGER;
 using Microsoft.Win32;
 using Microsoft.Win32.TaskScheduler;
 using Newtonsoft.Json;

@@ -196,7 +196,7 @@ namespace ASADedicatedManager
                             destroyDinosTimersaveTimer = new System.Threading.Timer(TimerCallbackSaveState, null, -1, -1);
                             destroyDinosTimer.Change(-1, -1);
                         }
-                        ConfigureUpdateTimerDestroyDinos(enable: false);
+                        ConfigureUpdateTimerDestroyDinos(start: false);
                         LabelMemoire.Text = ResourceWrapper.GetResourceString("MemoryUsed");
                         LabelServerUpIime.Text = ResourceWrapper.GetResourceString("ServerUptimeLabel");
                         PlayersCountTextBlock.Text = ResourceWrapper.GetResourceString("PlayerConnectedSingular");
@@ -377,7 +377,7 @@ namespace ASADedicatedManager
                         destroyDinosTimersaveTimer = new System.Threading.Timer(TimerCallbackSaveState, null, -1, -1);
                         destroyDinosTimer.Change(-1, -1);
                     }
-                    ConfigureUpdateTimerDestroyDinos(enable: false);
+                    ConfigureUpdateTimerDestroyDinos(start: false);
                     LabelMemoire.Text = ResourceWrapper.GetResourceString("MemoryUsed");
                     LabelServerUpIime.Text = ResourceWrapper.GetResourceString("ServerUptimeLabel");
                     PlayersCountTextBlock.Text = ResourceWrapper.GetResourceString("PlayerConnectedSingular");
@@ -501,7 +501,7 @@ namespace ASADedicatedManager
         /// Can be called from any thread. The message is always marshalled to the application
         /// dispatcher before it is shown.
         /// </summary>
-        public void ShowMessageModAuto(string message, bool isAutomatic)
+        public void ShowMessageModAuto(string message, bool isAutomatic = false)
         {
             System.Windows.Application.Current.Dispatcher.Invoke(delegate
             {

@@ -1,10 +1,5 @@
-using ArkBattlEyeParser;
-using ARKCoreRCON;
-using ARKFileManager;
 using ASADedicatedManager.Properties;
-using ASADedicatedManager.Resource.Overlay;
 using ASADedicatedManager.User_Control_Tabs;
-using ini_parser;
 using Microsoft.Extensions.Logging;
 using Microsoft.Win32;
 using Newtonsoft.Json;
