@@ -225,5 +225,17 @@ namespace ASADedicatedManager.Properties {
                 this["AuthServiceUrl"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://api.licensing.example")]
+        public global::System.String LicensingServiceUrl {
+            get {
+                return ((global::System.String)(this["LicensingServiceUrl"]));
+            }
+            set {
+                this["LicensingServiceUrl"] = value;
+            }
+        }
     }
 }

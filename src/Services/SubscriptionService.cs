@@ -12,7 +12,7 @@ namespace ASADedicatedManager.Services
         {
             return await ApiClient.SendAuthenticatedRequestAsync(async (HttpClient client) =>
             {
-                var response = await client.GetAsync("https://api.licensing.example/api/user/subscription-status");
+                var response = await client.GetAsync($"{Properties.Settings.Default.LicensingServiceUrl}/api/user/subscription-status");
 
                 // Any non-2xx status, redirects that end in one included, takes the error branch;
                 // only a 2xx body is parsed.

@@ -45,6 +45,9 @@ namespace StandIns
         /// <summary>The account that holds this access token, or null.</summary>
         public string EmailOfToken(string token) => token != null && tokens.TryGetValue(token, out var email) ? email : null;
 
+        /// <summary>For tests: the activation code last mailed to this account, or null.</summary>
+        public string ActivationCodeOf(string email) => email != null && accounts.TryGetValue(email, out var account) ? account.ActivationCode : null;
+
         private static string NewCode() => Guid.NewGuid().ToString("N");
 
         private Reply Register(Credentials credentials)

@@ -17,6 +17,10 @@ namespace StandIns
 
         public string BaseUrl { get; }
         public AuthStandIn Auth { get; }
+        public LicenceStandIn Licence { get; }
+        public ShopStandIn Shop { get; }
+        public ModSearchStandIn ModSearch { get; }
+        public DepotInfoStandIn DepotInfo { get; }
 
         /// <param name="baseUrl">Where to listen, such as http://localhost:5080/</param>
         public StandInServer(string baseUrl)
@@ -24,6 +28,10 @@ namespace StandIns
             BaseUrl = baseUrl.EndsWith("/") ? baseUrl : baseUrl + "/";
             listener.Prefixes.Add(BaseUrl);
             Auth = new AuthStandIn(this);
+            Licence = new LicenceStandIn(this);
+            Shop = new ShopStandIn(this);
+            ModSearch = new ModSearchStandIn(this);
+            DepotInfo = new DepotInfoStandIn(this);
         }
 
         public void Route(string method, string path, Func<HttpListenerRequest, string, Reply> handler) => routes[method + " " + path] = handler;
