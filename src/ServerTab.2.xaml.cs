@@ -449,7 +449,7 @@ namespace ASADedicatedManager
                     throw new Exception("Unable to retrieve manifest value from appmanifest file.");
                 // Ensure manifestValue is formatted consistently
                 manifestValue = manifestValue.Trim();
-                string apiUrl = "https://api.depot-info.example/v1/info/2430930";
+                string apiUrl = $"{Properties.Settings.Default.DepotInfoServiceUrl}/v1/info/2430930";
                 string currentManifest = "";
                 using (var client = new HttpClient())
                 {

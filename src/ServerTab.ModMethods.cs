@@ -433,7 +433,7 @@ namespace ASADedicatedManager
 
                     string authToken = GetDecryptedAuthToken();
 
-                    var urlBuilder = new StringBuilder("https://api.servermanager.example/curseforge-api/mods/search?gameId=83374");
+                    var urlBuilder = new StringBuilder($"{Properties.Settings.Default.ModSearchServiceUrl}/curseforge-api/mods/search?gameId=83374");
                     urlBuilder.Append("&sortField=" + sortField);
                     urlBuilder.Append("&sortOrder=desc");
                     urlBuilder.Append($"&pageSize={pageSize}");
@@ -536,7 +536,7 @@ namespace ASADedicatedManager
                 {
                     client.DefaultRequestHeaders.Add("Accept", "application/json");
                     string authToken = GetDecryptedAuthToken();
-                    string url = "https://api.servermanager.example/curseforge-api/mods/" + modId + "?token=" + authToken;
+                    string url = $"{Properties.Settings.Default.ModSearchServiceUrl}/curseforge-api/mods/" + modId + "?token=" + authToken;
                     HttpResponseMessage response = await client.GetAsync(url);
 
                     if (response.IsSuccessStatusCode)

@@ -360,14 +360,14 @@ namespace ASADedicatedManager
                 return;
             }
 
-            var requestData = new { successUrl = "https://shop.example/Stripe/success.html", cancelUrl = "https://shop.example/Stripe/cancel.html", priceId = priceId };
+            var requestData = new { successUrl = $"{Properties.Settings.Default.ShopSiteUrl}/Stripe/success.html", cancelUrl = $"{Properties.Settings.Default.ShopSiteUrl}/Stripe/cancel.html", priceId = priceId };
             try
             {
                 await ApiClient.SendAuthenticatedRequestAsync(async (client) =>
                 {
                     var jsonPayload = JsonConvert.SerializeObject(requestData);
                     var httpContent = new StringContent(jsonPayload, Encoding.UTF8, "application/json");
-                    var response = await client.PostAsync("https://api.shop.example/api/stripe/create-checkout-session", httpContent);
+                    var response = await client.PostAsync($"{Properties.Settings.Default.ShopServiceUrl}/api/stripe/create-checkout-session", httpContent);
 
                     if (response.IsSuccessStatusCode)
                     {
@@ -421,7 +421,7 @@ namespace ASADedicatedManager
                     // error is only shown in a message box.
                     await ApiClient.SendAuthenticatedRequestAsync(async (client) =>
                     {
-                        HttpResponseMessage response = await client.PostAsync("https://api.shop.example/api/stripe/cancel-subscription", null);
+                        HttpResponseMessage response = await client.PostAsync($"{Properties.Settings.Default.ShopServiceUrl}/api/stripe/cancel-subscription", null);
 
                         if (response.IsSuccessStatusCode)
                         {

@@ -237,5 +237,53 @@ namespace ASADedicatedManager.Properties {
                 this["LicensingServiceUrl"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://api.shop.example")]
+        public global::System.String ShopServiceUrl {
+            get {
+                return ((global::System.String)(this["ShopServiceUrl"]));
+            }
+            set {
+                this["ShopServiceUrl"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://shop.example")]
+        public global::System.String ShopSiteUrl {
+            get {
+                return ((global::System.String)(this["ShopSiteUrl"]));
+            }
+            set {
+                this["ShopSiteUrl"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://api.servermanager.example")]
+        public global::System.String ModSearchServiceUrl {
+            get {
+                return ((global::System.String)(this["ModSearchServiceUrl"]));
+            }
+            set {
+                this["ModSearchServiceUrl"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://api.depot-info.example")]
+        public global::System.String DepotInfoServiceUrl {
+            get {
+                return ((global::System.String)(this["DepotInfoServiceUrl"]));
+            }
+            set {
+                this["DepotInfoServiceUrl"] = value;
+            }
+        }
     }
 }
