@@ -373,7 +373,7 @@ namespace ASADedicatedManager
             else if (RadioItalian.IsChecked == true) selectedLanguage = "IT";
 
             var descriptionsFile = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, $"WikiTemplate", $"ArkWIKI_GameUserSettings_{selectedLanguage}.csv");
-            var descriptions = ReadDescriptionsFromCsv(descriptionsFile);
+            var descriptions = ReadDescriptionsFromCsvGame(descriptionsFile);
             LoadIniSettingsAndCreateControls(descriptions);
 
             UpdateLabelControlDictionary();

@@ -568,7 +568,7 @@ namespace ASADedicatedManager
                                 else
                                 {
                                     // Resize
-                                    await ResizeWindowAsync(serverProcessId);
+                                    await CenterMainWindowAsync(serverProcessId);
                                 }
                             }
                             else
@@ -597,7 +597,7 @@ namespace ASADedicatedManager
                                 if (ShowAPIConsoleCheckBox.IsChecked == true)
                                 {
                                     // If "Show API Console" is checked, resize the API window to ensure it's visible
-                                    await ResizeWindowAsync(apiProcess.Id);
+                                    await CenterMainWindowAsync(apiProcess.Id);
                                     ShowMessageModAuto($"Resizing the API window for the process: {apiProcess.Id}.", true);
                                 }
                                 else
@@ -659,7 +659,7 @@ namespace ASADedicatedManager
                                 else
                                 {
                                     // Resize the server window to visible (for example)
-                                    await ResizeWindowAsync(serverProcessId);
+                                    await CenterMainWindowAsync(serverProcessId);
                                 }
                             }
                             else
@@ -729,7 +729,7 @@ namespace ASADedicatedManager
                         }
 
                         // Set process affinity
-                        ConfigureProcessAffinityAsync(serverProcessId).ContinueWith(t =>
+                        SetProcessAffinityAsync(serverProcessId).ContinueWith(t =>
                         {
                             if (t.Exception != null)
                                 ShowMessageModAuto($"Failed to set process affinity.", isAutomatic);

@@ -127,7 +127,7 @@ namespace ASADedicatedManager
 
             // Same scheme as the game file, using the GameUserSettings description set.
             string csvPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WikiTemplate", $"ArkWIKI_GameUserSettings_{selectedLanguageGameUserSettings}.csv");
-            var descriptions = ReadDescriptionsFromCsv(csvPath);
+            var descriptions = ReadDescriptionsFromCsvGame(csvPath);
             LoadIniSettingsAndCreateControls(descriptions);
 
 

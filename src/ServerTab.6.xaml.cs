@@ -111,7 +111,7 @@ namespace ASADedicatedManager
             // language choice is still saved below even when the help text could not be shown.
             try
             {
-                var descriptions = ReadDescriptionsFromCsv(csvFilePath);
+                var descriptions = ReadDescriptionsFromCsvGame(csvFilePath);
                 LoadIniSettingsAndCreateControls(descriptions);
                 UpdateLabelControlDictionary();
                 ResetSearch();

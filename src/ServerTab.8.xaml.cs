@@ -201,7 +201,7 @@ namespace ASADedicatedManager
         /// <param name="e">The <see cref="System.Windows.RoutedEventArgs"/> instance containing the event data.</param>
         private async void ApplyAffinityButton_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            await ConfigureProcessAffinityAsync(serverProcessId);
+            await SetProcessAffinityAsync(serverProcessId);
         }
 
         private void SetProcessAffinity(int pid)

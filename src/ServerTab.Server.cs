@@ -875,31 +875,9 @@ namespace ASADedicatedManager
                 System.Windows.MessageBox.Show("RCON Manager is not initialized or has been disposed.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
                 return;
             }
-            // The announcement checkbox is read before any await, while still on the UI thread.
-            bool startMessageSecond = showSaveMessageCheckBox.IsChecked == true;
             try
             {
-                bool isUsePelayoriAdvancedMessagesAscendedCheckBoxChecked = false;
-                if (startMessageSecond)
-                {
-                    Application.Current.Dispatcher.Invoke(delegate
-                    {
-                        isUsePelayoriAdvancedMessagesAscendedCheckBoxChecked = UsePelayoriAdvancedMessagesAscendedCheckBox.IsChecked == true;
-                    });
-                    // The notification command is used only when that checkbox is set. Otherwise a
-                    // plain server chat line is sent.
-                    if (isUsePelayoriAdvancedMessagesAscendedCheckBoxChecked)
-                    {
-                        await _rconManager.SendCommandAsync("am.sendnotification 0 \"A world save has been launched\" 30 60 255 255 0 /Game/PrimalEarth/UI/Inventory/Textures/IconToolTip.IconToolTip");
-                    }
-                    else
-                    {
-                        await _rconManager.SendCommandAsync("ServerChat A world save has been launched");
-                    }
-                }
-                // SaveWorld is sent after the notice, so players see the announcement before the
-                // save starts.
-                await _rconManager.SendCommandAsync("SaveWorld");
+                await SaveWorld();
                 System.Windows.MessageBox.Show("World saved successfully.", "Success", MessageBoxButton.OK, MessageBoxImage.Asterisk);
             }
             catch (InvalidOperationException ex)

@@ -225,5 +225,29 @@ namespace ASADedicatedManager.Properties {
                 this["AuthServiceUrl"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public global::System.Boolean AutoCollapseEnabled {
+            get {
+                return ((global::System.Boolean)(this["AutoCollapseEnabled"]));
+            }
+            set {
+                this["AutoCollapseEnabled"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://api.ipify.org")]
+        public global::System.String PublicIpServiceUrl {
+            get {
+                return ((global::System.String)(this["PublicIpServiceUrl"]));
+            }
+            set {
+                this["PublicIpServiceUrl"] = value;
+            }
+        }
     }
 }
