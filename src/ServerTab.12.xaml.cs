@@ -319,7 +319,7 @@ namespace ASADedicatedManager
                 {
                     Dispatcher.Invoke(() => AddLog("Attempting to Save the World with RCON"));
                     // Step 2: Send the saveworld command
-                    await rcon.SendCommandAsync("saveworld");
+                    await _rconManager.SendCommandAsync("saveworld");
 
                     Dispatcher.Invoke(() => AddLog("Wait 30 seconds before zip compression"));
                     // Step 3: Wait for 30 seconds
@@ -333,11 +333,11 @@ namespace ASADedicatedManager
                     Dispatcher.Invoke(() => AddLog("Map Name: " + mapName));
 
                     // Step 5: Find the Saved Folder of the selected server
-                    string savedArksDir = System.IO.Path.Combine(_serverFilesPath, mapName, "Saved", "SaveGames");
+                    string savedArksDir = System.IO.Path.Combine(GetMapDirectoryPath(), mapName, "Saved", "SaveGames");
 
                     Dispatcher.Invoke(() => AddLog("Map Directory: " + savedArksDir));
 
-                    string mapDirPath = System.IO.Path.Combine(_serverFilesPath, mapName);
+                    string mapDirPath = System.IO.Path.Combine(GetMapDirectoryPath(), mapName);
                     Dispatcher.Invoke(() => AddLog("Full Map Directory: " + mapDirPath));
 
                     // Step 6: Find the backup folder
@@ -410,7 +410,7 @@ namespace ASADedicatedManager
             else
             { 
             // Save the world
-            await rcon.SendCommandAsync("saveworld");
+            await _rconManager.SendCommandAsync("saveworld");
             // Waits 10 seconds so the save can finish before the profile file is read.
             await Task.Delay(10000); // Wait for 10 seconds
             }
@@ -423,7 +423,7 @@ namespace ASADedicatedManager
             string backupDir = BackupFolderTextBox.Text;
 
             // Path to the Data folder for the selected map
-            string profileFilePath = System.IO.Path.Combine(_serverFilesPath, selectedMapName, "Saved", "SavedArks", "", selectedMapName + ".arkprofile");
+            string profileFilePath = System.IO.Path.Combine(GetMapDirectoryPath(), selectedMapName, "Saved", "SavedArks", "", selectedMapName + ".arkprofile");
             if (!File.Exists(profileFilePath))
             {
                 AddLog("Profile file not found: " + profileFilePath);
@@ -460,12 +460,12 @@ namespace ASADedicatedManager
                                         isPlayerProfileFilesToKeepValid = int.TryParse(selectedItem.Content.ToString(), out playerProfileFilesToKeep);
                                     }
 
-                                    await CreatePlayerProfileBackupZip(profileFilePath, selectedMapName, backupDir);
+                                    string zipFilePath = await CreatePlayerProfileBackupZip(profileFilePath, selectedMapName, backupDir);
 
                                     // Delete old backups based on the number to keep
                                     if (isPlayerProfileFilesToKeepValid)
                                     {
-                                        await DeleteOldPlayerProfileBackups(backupDir, playerProfileFilesToKeep);
+                                        DeleteOldPlayerProfileBackups(Path.GetDirectoryName(zipFilePath), playerProfileFilesToKeep, Path.GetFileNameWithoutExtension(profileFilePath));
                                     }
                                     else
                                     {
