@@ -101,6 +101,8 @@ namespace ASADedicatedManager
             ServerTabControl.Items.Add(tabItem);
             ServerTabControl.SelectedItem = tabItem;
             RefreshLaunchButtons();
+            // A server started before the manager last closed is taken back under control.
+            _ = serverTab.RetrieveAndControlServerProcess();
             return serverTab;
         }
 

@@ -92,6 +92,7 @@ namespace ASADedicatedManager
 
             if (exitCode == 0)
             {
+                WriteDefaultConfigFiles();
                 ShowMessageModAuto(validate ? "The dedicated server files were validated successfully." : "The dedicated server was installed or updated successfully.", isAutomatic);
             }
             else if (retryCount < 2)
@@ -174,8 +175,8 @@ namespace ASADedicatedManager
 
         /// <summary>
         /// Resets GameUserSettings.ini and Game.ini after a confirmation, with the server stopped:
-        /// each is copied to its .bak and deleted, so the server writes default ones at its next
-        /// start. Both editors are reloaded afterwards.
+        /// each is copied to its .bak and replaced by the default one. Both editors are reloaded
+        /// afterwards.
         /// </summary>
         private void Reset_Click(object sender, RoutedEventArgs e)
         {
@@ -184,7 +185,7 @@ namespace ASADedicatedManager
                 MessageBox.Show("The server is running. Stop it before resetting the server config.", "Server Running", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
-            if (MessageBox.Show("GameUserSettings.ini and Game.ini will be reset: a .bak copy of each is kept, and the server writes default files at its next start. Do you want to continue?", "Confirm Reset", MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes)
+            if (MessageBox.Show("GameUserSettings.ini and Game.ini will be reset to their defaults: a .bak copy of each is kept. Do you want to continue?", "Confirm Reset", MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes)
             {
                 return;
             }
@@ -203,6 +204,7 @@ namespace ASADedicatedManager
                         File.Delete(filePath);
                     }
                 }
+                WriteDefaultConfigFiles();
                 Reload_Click(null, null);
                 Button_ReloadGame_Click(null, null);
                 MessageBox.Show("The server config was reset.", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -214,6 +216,38 @@ namespace ASADedicatedManager
             catch (UnauthorizedAccessException authEx)
             {
                 MessageBox.Show("Access denied: " + authEx.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
+        /// <summary>
+        /// The dedicated server writes no config until its first start, but the launch reads its
+        /// ports, RCON settings and session name from GameUserSettings.ini. A missing file gets
+        /// these settings (RCON on, with a random admin password) and a missing Game.ini an empty
+        /// game mode section, so the editors and the first launch have something to read.
+        /// </summary>
+        private void WriteDefaultConfigFiles()
+        {
+            string configPath = Path.Combine(serverPath, "ShooterGame", "Saved", "Config", "WindowsServer");
+            Directory.CreateDirectory(configPath);
+            string gameUserSettingsPath = Path.Combine(configPath, "GameUserSettings.ini");
+            if (!File.Exists(gameUserSettingsPath))
+            {
+                File.WriteAllLines(gameUserSettingsPath, new[]
+                {
+                    "[ServerSettings]",
+                    "RCONEnabled=True",
+                    "RCONPort=27020",
+                    "ServerAdminPassword=" + Guid.NewGuid().ToString("N").Substring(0, 12),
+                    "[SessionSettings]",
+                    "SessionName=" + ProfileName,
+                    "Port=7777",
+                    "QueryPort=27015"
+                });
+            }
+            string gameIniPath = Path.Combine(configPath, "Game.ini");
+            if (!File.Exists(gameIniPath))
+            {
+                File.WriteAllLines(gameIniPath, new[] { "[/script/shootergame.shootergamemode]" });
             }
         }
     }
