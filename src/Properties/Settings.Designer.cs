@@ -216,6 +216,18 @@ namespace ASADedicatedManager.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public global::System.Boolean AutoCollapseEnabled {
+            get {
+                return ((global::System.Boolean)(this["AutoCollapseEnabled"]));
+            }
+            set {
+                this["AutoCollapseEnabled"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("https://api.authservice.example")]
         public global::System.String AuthServiceUrl {
             get {
@@ -283,6 +295,18 @@ namespace ASADedicatedManager.Properties {
             }
             set {
                 this["DepotInfoServiceUrl"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://api.ipify.org")]
+        public global::System.String PublicIpServiceUrl {
+            get {
+                return ((global::System.String)(this["PublicIpServiceUrl"]));
+            }
+            set {
+                this["PublicIpServiceUrl"] = value;
             }
         }
     }
