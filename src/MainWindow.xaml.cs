@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using ASADedicatedManager.Properties;
+using ASADedicatedManager.Services;
 using Path = System.IO.Path;
 
 namespace ASADedicatedManager
@@ -43,6 +44,33 @@ namespace ASADedicatedManager
             Directory.CreateDirectory(appDataPath);
             AutoCollapseMenuItem.IsChecked = Settings.Default.AutoCollapseEnabled;
             _ = LoadPublicIpAsync();
+            // Every tab follows the premium status: now, after the login, and whenever the
+            // subscription window updates it.
+            PremiumStatusService.Instance.PremiumStatusChanged += (s, e) => Dispatcher.Invoke(() =>
+            {
+                foreach (var serverTab in ServerTabs)
+                {
+                    serverTab.UpdatePremiumStatus(PremiumStatusService.Instance.IsPremiumUser);
+                }
+            });
+            _ = UpdatePremiumStatusAsync();
+        }
+
+        private async Task UpdatePremiumStatusAsync()
+        {
+            try
+            {
+                await PremiumStatusService.Instance.UpdatePremiumStatusAsync();
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("MainWindow: premium status check failed: " + ex.Message);
+            }
+        }
+
+        private void SubscriptionMenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            new SubscriptionWindow { Owner = this }.ShowDialog();
         }
 
         private async Task LoadPublicIpAsync()
@@ -88,6 +116,7 @@ namespace ASADedicatedManager
         private ServerTab OpenServerTab(Profile profile)
         {
             var serverTab = new ServerTab(profile);
+            serverTab.UpdatePremiumStatus(PremiumStatusService.Instance.IsPremiumUser);
             serverTab.StatusEllipse = new Ellipse { Width = 10, Height = 10, Fill = Brushes.Red, Margin = new Thickness(0, 0, 5, 0) };
             var closeButton = new Button { Content = "x", Margin = new Thickness(5, 0, 0, 0), Padding = new Thickness(4, 0, 4, 0) };
             var header = new StackPanel { Orientation = Orientation.Horizontal };
