@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -10,6 +11,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using ASADedicatedManager.Properties;
 using ASADedicatedManager.Services;
+using Newtonsoft.Json;
 using Path = System.IO.Path;
 
 namespace ASADedicatedManager
@@ -20,6 +22,8 @@ namespace ASADedicatedManager
     public partial class MainWindow : Window
     {
         private static readonly string appDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ASADedicatedManager");
+        private static readonly string savedTabsPath = Path.Combine(appDataPath, "SavedTab.json");
+        private static readonly string profilesPath = Path.Combine(appDataPath, "profils.json");
 
         /// <summary>
         /// One open tab as SavedTab.json keeps it.
@@ -54,6 +58,54 @@ namespace ASADedicatedManager
                 }
             });
             _ = UpdatePremiumStatusAsync();
+            Loaded += async (s, e) => await RestoreSavedTabsAsync();
+        }
+
+        /// <summary>
+        /// Reopens the tabs that were open when the program last closed, then starts the servers
+        /// whose profile asks to be started with the program.
+        /// </summary>
+        private async Task RestoreSavedTabsAsync()
+        {
+            if (!File.Exists(savedTabsPath) || !File.Exists(profilesPath))
+            {
+                return;
+            }
+            var savedTabs = JsonConvert.DeserializeObject<List<TabData>>(File.ReadAllText(savedTabsPath)) ?? new List<TabData>();
+            var profiles = JsonConvert.DeserializeObject<List<Profile>>(File.ReadAllText(profilesPath)) ?? new List<Profile>();
+            var reopened = savedTabs
+                .Select(tab => profiles.FirstOrDefault(profile => profile.Name == tab.ProfileName))
+                .Where(profile => profile != null && !IsProfileOpenInTab(profile.Name))
+                .Select(OpenServerTab)
+                .ToList();
+
+            foreach (var serverTab in reopened)
+            {
+                if (!(await serverTab.GetUserProfileAsync()).AutoStartServer)
+                {
+                    continue;
+                }
+                serverTab.IsAutoStartEnabled = true;
+                try
+                {
+                    await serverTab.StartServerAutomatically();
+                }
+                catch (Exception ex)
+                {
+                    serverTab.ShowMessageModAuto($"Auto start failed: {ex.Message}", true);
+                }
+                finally
+                {
+                    serverTab.IsAutoStartEnabled = false;
+                }
+            }
+        }
+
+        // SavedTab.json mirrors the open tabs, in tab order.
+        private void SaveOpenTabs()
+        {
+            var tabs = ServerTabs.Select(tab => new TabData { ProfileName = tab.ProfileName }).ToList();
+            File.WriteAllText(savedTabsPath, JsonConvert.SerializeObject(tabs, Formatting.Indented));
         }
 
         private async Task UpdatePremiumStatusAsync()
@@ -65,6 +117,34 @@ namespace ASADedicatedManager
             catch (Exception ex)
             {
                 Console.WriteLine("MainWindow: premium status check failed: " + ex.Message);
+            }
+        }
+
+        private void ReleaseNotesMenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            new MainWindowReleaseNotes { Owner = this }.ShowDialog();
+        }
+
+        /// <summary>
+        /// Contributors/contributors.json beside the program holds the two lists.
+        /// </summary>
+        private class ContributorsFile
+        {
+            public ObservableCollection<Contributor> Donations { get; set; } = new ObservableCollection<Contributor>();
+            public ObservableCollection<NonFinancialContributor> OtherContributions { get; set; } = new ObservableCollection<NonFinancialContributor>();
+        }
+
+        private void ContributorsMenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                string filePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Contributors", "contributors.json");
+                var contributors = JsonConvert.DeserializeObject<ContributorsFile>(File.ReadAllText(filePath)) ?? new ContributorsFile();
+                new ContributorWindow(contributors.Donations, contributors.OtherContributions) { Owner = this }.ShowDialog();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Unable to load the contributors: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -129,6 +209,7 @@ namespace ASADedicatedManager
             ServerTabs.Add(serverTab);
             ServerTabControl.Items.Add(tabItem);
             ServerTabControl.SelectedItem = tabItem;
+            SaveOpenTabs();
             RefreshLaunchButtons();
             // A server started before the manager last closed is taken back under control.
             _ = serverTab.RetrieveAndControlServerProcess();
@@ -140,6 +221,7 @@ namespace ASADedicatedManager
             ServerTabs.Remove(serverTab);
             ServerTabControl.Items.Remove(tabItem);
             serverTab.Dispose();
+            SaveOpenTabs();
             RefreshLaunchButtons();
         }
 
