@@ -43,7 +43,9 @@ namespace ASADedicatedManager.Tests
             (await http.PostAsync(server.BaseUrl + "api/Auth/register", Credentials())).EnsureSuccessStatusCode();
             (await http.GetAsync($"{server.BaseUrl}api/Auth/activate?email={email}&code={server.Auth.ActivationCodeOf(email)}")).EnsureSuccessStatusCode();
             var login = await http.PostAsync(server.BaseUrl + "api/Auth/login", Credentials());
-            Settings.Default.Token = (string)JObject.Parse(await login.Content.ReadAsStringAsync())["Token"];
+            var tokens = JObject.Parse(await login.Content.ReadAsStringAsync());
+            Settings.Default.Token = (string)tokens["Token"];
+            Settings.Default.RefreshToken = (string)tokens["RefreshToken"];
             return email;
         }
 
@@ -70,6 +72,19 @@ namespace ASADedicatedManager.Tests
             Assert.Equal("active", status.SubscriptionStatus);
             Assert.True(status.NextBillingDate > DateTime.UtcNow);
             Assert.Equal(LicenceStandIn.MonthlyPrice, status.AmountPaid);
+        }
+
+        [Fact]
+        public async Task StaleTokenIsRefreshedAndTheRequestRetried()
+        {
+            string email = await SignIn();
+            Settings.Default.Token = "expired";
+
+            var status = await SubscriptionService.GetSubscriptionStatus();
+
+            Assert.Equal(email, status.Email);
+            Assert.NotEqual("expired", Settings.Default.Token);
+            Assert.Equal(email, server.Auth.EmailOfToken(Settings.Default.Token));
         }
 
         [Fact]

@@ -17,7 +17,11 @@ namespace ASADedicatedManager.Tests
             Directory.CreateDirectory(Root);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Root);
             Environment.SetEnvironmentVariable("APPDATA", Root);
+            // Settings.Save writes the user settings under the local application data folder.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Root);
+            Environment.SetEnvironmentVariable("LOCALAPPDATA", Root);
             Assert.StartsWith(Root, Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
+            Assert.StartsWith(Root, Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData));
         }
 
         public void Clear()
