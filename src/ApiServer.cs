@@ -21,6 +21,14 @@ namespace ASADedicatedManager
         private readonly MainWindow _mainWindow;
         private readonly string ConfigFilePath;
         private readonly string[] _publicEndpoints = { "/help", "/ui", "/config", "/favicon.ico" };
+        // The application id netsh records with the https certificate binding.
+        private const string CertificateAppId = "87371685-6706-46ee-bdef-32786cd1246c";
+
+        /// <summary>Whether the listener runs.</summary>
+        public bool IsListening => _listener.IsListening;
+
+        /// <summary>The tokens this server accepts; MainWindow shows and renews them.</summary>
+        public ApiServerTokenManager TokenManager => _tokenManager;
 
         public ApiServer(ApiConfig config, MainWindow mainWindow)
         {
@@ -43,6 +51,13 @@ namespace ASADedicatedManager
 
             try
             {
+                // An https address needs the self-signed certificate bound to its port first.
+                if (_listeningUrl.StartsWith("https", StringComparison.OrdinalIgnoreCase))
+                {
+                    var certificate = CertificateManager.GetOrCreateCertificate();
+                    CertificateManager.BindCertificateToPort(CertificateManager.GetCertificateThumbprint(certificate), $"0.0.0.0:{GetPortFromBaseUrl(_baseUrl)}", CertificateAppId);
+                }
+
                 _listener.Start();
                 Console.WriteLine($"API Server started at {_listeningUrl}");
 
