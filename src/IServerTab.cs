@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
 namespace ASADedicatedManager
 {
     /// <summary>
@@ -5,5 +8,19 @@ namespace ASADedicatedManager
     /// </summary>
     public interface IServerTab
     {
+        string ProfileName { get; }
+        bool IsServerRunning { get; }
+        bool IsServerStarting { get; }
+        bool IsDiscordBotStartCommand { get; set; }
+        bool IsDiscordBotUpdateCommand { get; set; }
+        string GetServerVersion();
+        Task Automatic_LaunchServer();
+        Task StopServerMethodeAsync();
+        Task SimpleShutdownOrRestartServer();
+        Task<List<ServerTab.Player>> GetPlayersListAsync();
+        Task DestroyWildDinos(bool isFromBot = false);
+        Task SaveWorld();
+        Task PerformFullBackupAsync();
+        Task SendRconMessageFromBotAsync(string message);
     }
 }

@@ -54,6 +54,11 @@ namespace ASADedicatedManager
                 }
             });
             _ = UpdatePremiumStatusAsync();
+            if (Settings.Default.ActivateBot)
+            {
+                _ = StartBotAsync();
+            }
+            Closed += async (s, e) => await StopBotAsync();
         }
 
         private async Task UpdatePremiumStatusAsync()
@@ -237,7 +242,7 @@ namespace ASADedicatedManager
         public Task HandleServerStatusChange(ServerTab serverTab)
         {
             RefreshLaunchButtons();
-            return Task.CompletedTask;
+            return NotifyBotOfServerStatusAsync(serverTab);
         }
 
         public List<(string profileName, string filePath)> CollectGusIniPaths()
