@@ -58,6 +58,11 @@ namespace ASADedicatedManager
                 }
             });
             _ = UpdatePremiumStatusAsync();
+            if (Settings.Default.ActivateBot)
+            {
+                _ = StartBotAsync();
+            }
+            Closed += async (s, e) => await StopBotAsync();
             Loaded += async (s, e) => await RestoreSavedTabsAsync();
         }
 
@@ -319,7 +324,7 @@ namespace ASADedicatedManager
         public Task HandleServerStatusChange(ServerTab serverTab)
         {
             RefreshLaunchButtons();
-            return Task.CompletedTask;
+            return NotifyBotOfServerStatusAsync(serverTab);
         }
 
         public List<(string profileName, string filePath)> CollectGusIniPaths()
