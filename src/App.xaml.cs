@@ -3,8 +3,9 @@ using System.Windows;
 namespace ASADedicatedManager
 {
     /// <summary>
-    /// The login gate comes first; closing it without a login ends the program (LoginWindow does
-    /// that). After a login the splash screen, when asked for, covers the main window's start.
+    /// The login gate comes first; closing it without a login, even while one is in progress,
+    /// ends the program. After a login the splash screen, when asked for, covers the main
+    /// window's start.
     /// </summary>
     public partial class App : Application
     {
@@ -18,6 +19,10 @@ namespace ASADedicatedManager
                 if (loginWindow.LoginSuccessful)
                 {
                     ShowMainWindow(loginWindow.ShowSplashScreen);
+                }
+                else
+                {
+                    Shutdown();
                 }
             };
             loginWindow.Show();

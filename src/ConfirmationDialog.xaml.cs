@@ -44,8 +44,10 @@ namespace ASADedicatedManager
             _tcs = new TaskCompletionSource<DialogResultType>();
             Loaded += ConfirmationDialog_Loaded;
             // ShowDialog blocks until the window closes, so the returned task is already complete
-            // and awaiting it does not yield.
+            // and awaiting it does not yield; a close with no button (the title-bar X) answers No.
             ShowDialog();
+            _timer?.Stop();
+            _tcs.TrySetResult(DialogResultType.No);
             return _tcs.Task;
         }
 

@@ -17,7 +17,7 @@ namespace ASADedicatedManager
     /// </summary>
     public partial class MainWindow
     {
-        private static readonly string botLogFilePath = Path.Combine(appDataPath, "botLogs.txt");
+        private static string botLogFilePath => Path.Combine(appDataPath, "botLogs.txt");
         private static readonly object botLogLock = new object();
 
         private const string BotHelpText = @"Available commands:

@@ -328,7 +328,7 @@ namespace ASADedicatedManager
         private void RestartApplication()
         {
             System.Windows.MessageBox.Show("The application will now restart to complete the profile update.", "Restarting", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
-            System.Diagnostics.Process.Start(System.Windows.Application.ResourceAssembly.Location);
+            System.Diagnostics.Process.Start(Environment.ProcessPath);
             System.Windows.Application.Current.Shutdown();
         }
 
@@ -675,16 +675,15 @@ namespace ASADedicatedManager
             string newName = PromptForNewName(selectedProfile.Name);
 
 
-            // The same-name test is case-sensitive, but the duplicate test below is not. A rename
-            // that only changes case passes here and is then rejected as a duplicate of the
-            // profile itself.
+            // The same-name test is case-sensitive, and the duplicate test below leaves the profile
+            // itself out, so a rename that only changes case goes through.
             if (string.IsNullOrEmpty(newName) || newName == selectedProfile.Name)
             {
                 System.Windows.MessageBox.Show("No name entered or same name provided. Please enter a valid and new profile name.", "Invalid Name", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Exclamation);
                 return;
             }
 
-            if (profiles.Any(p => p.Name.Equals(newName, StringComparison.OrdinalIgnoreCase)))
+            if (profiles.Any(p => p != selectedProfile && p.Name.Equals(newName, StringComparison.OrdinalIgnoreCase)))
             {
                 System.Windows.MessageBox.Show("A profile with this name already exists. Please choose a different name.", "Duplicate Name", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Exclamation);
                 return;
