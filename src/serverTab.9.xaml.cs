@@ -33,14 +33,18 @@ namespace ASADedicatedManager
                 string filePathsavestate = Path.Combine(Path.Combine(serverPath, "Profile"), "destroyWildDinosTimerState.json");
                 if (File.Exists(filePathsavestate))
                 {
-                    // The JSON is read as dynamic, so LastExecutionTime, Interval and
-                    // RemainingTimeAtShutdown must exist and convert. Interval is in minutes and
-                    // RemainingTimeAtShutdown is in seconds. A missing or malformed field throws
-                    // at runtime.
+                    // The JSON is read as dynamic, with the names SaveTimerState writes: interval
+                    // is in minutes and remainingTimeSeconds is in seconds. A saved interval of 0
+                    // (no countdown ran yet) starts a fresh countdown instead.
                     var state = JsonConvert.DeserializeObject<dynamic>(File.ReadAllText(filePathsavestate));
-                    DateTime lastExecutionTime = DateTime.Parse(state.LastExecutionTime.ToString());
-                    TimeSpan interval = TimeSpan.FromMinutes((double)state.Interval);
-                    TimeSpan remainingTimeAtShutdown = TimeSpan.FromSeconds((double)state.RemainingTimeAtShutdown);
+                    TimeSpan interval = TimeSpan.FromMinutes((double)state.interval);
+                    TimeSpan remainingTimeAtShutdown = TimeSpan.FromSeconds((double)state.remainingTimeSeconds);
+                    if (interval <= TimeSpan.Zero)
+                    {
+                        SetTimerDestroyWildDinos();
+                        ConfigureUpdateTimerDestroyDinos(true);
+                        return;
+                    }
                     // Back-dates the last run so that elapsed time plus the remaining time equals
                     // one interval. With a 60-minute interval and 15 minutes left at shutdown, the
                     // last run is placed 45 minutes ago and the next run is due in 15 minutes.
