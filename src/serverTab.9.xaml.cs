@@ -123,6 +123,7 @@ namespace ASADedicatedManager
                 {
                     ipAddress = System.Net.IPAddress.Parse(ipAddressComboBox.SelectedItem.ToString());
                 }
+                rconPort = ushort.Parse(rconPortValue);
             }
             catch (FormatException formatEx)
             {
@@ -135,10 +136,6 @@ namespace ASADedicatedManager
                 ShowMessageModAuto($"Unexpected error parsing RCON IP address: {parseEx.Message}", true);
                 return;
             }
-            // ushort.Parse throws on non-numeric text and on values above 65535, and it is not
-            // inside the try block above.
-            rconPort = ushort.Parse(rconPortValue);
-
             _rconManager = new RconManager(ipAddress.ToString(), rconPort, rconPassword);
         }
 
