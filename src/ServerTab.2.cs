@@ -752,6 +752,7 @@ namespace ASADedicatedManager
                             serverProcessId = -1;
                             ResetUIState();
                         });
+                        return;
                     }
                 }
                 catch (Exception ex)
@@ -765,6 +766,7 @@ namespace ASADedicatedManager
                         serverProcessId = -1;
                         ResetUIState();
                     });
+                    return;
                 }
 
                 // process timers and ui controls
