@@ -275,7 +275,7 @@ namespace ASADedicatedManager
         {
             await ForEachServerTabAsync(async serverTab =>
             {
-                if (serverTab.IsServerRunning || serverTab.IsServerStarting)
+                if (serverTab.IsServerRunning || serverTab.IsServerStarting || !serverTab.LaunchButton.IsEnabled)
                 {
                     return;
                 }
