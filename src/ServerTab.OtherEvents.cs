@@ -584,6 +584,12 @@ namespace ASADedicatedManager
                 ServerPortTextBox.IsEnabled = false;
                 RCONPortTextBox.IsEnabled = false;
                 OverrideIniPortsCheckBox.IsEnabled = false;
+                Launch.IsEnabled = false;
+                Update.IsEnabled = false;
+                OpenRollbackWindow.IsEnabled = false;
+                Validate.IsEnabled = false;
+                Reset.IsEnabled = false;
+                Wipe.IsEnabled = false;
                 StopServer.IsEnabled = true;
                 Restart.IsEnabled = true;
                 KillServer.IsEnabled = true;
