@@ -298,6 +298,7 @@ namespace ASADedicatedManager
         /// </summary>
         public void InitializeLogWatcher()
         {
+            isServerStartupComplete = false;
             try
             {
                 // Ensures the log directory and an empty log file exist, because the watcher below
