@@ -599,8 +599,7 @@ namespace ASADedicatedManager
                 BtnClearAll.IsEnabled = true;
                 BtnInvert.IsEnabled = true;
                 IsServerRunning = true;
-                // Uptime is counted from the moment of reattach, not from the real process start.
-                serverStartTime = DateTime.Now;
+                serverStartTime = storedStartTime;
                 InitializeServerStartTimer();
                 InitializeRconManager();
                 InitializeLogViewer();
