@@ -319,11 +319,13 @@ namespace ASADedicatedManager
         }
 
         /// <summary>
-        /// Called on the UI thread when a tab's server starts, runs or stops.
+        /// Called on the UI thread when a tab's server starts, runs or stops. The launch buttons are
+        /// refreshed once the tab's current work is done, as a stopping tab re-enables its Launch
+        /// only after it tells of the change.
         /// </summary>
         public Task HandleServerStatusChange(ServerTab serverTab)
         {
-            RefreshLaunchButtons();
+            Dispatcher.InvokeAsync(RefreshLaunchButtons);
             return NotifyBotOfServerStatusAsync(serverTab);
         }
 
