@@ -696,6 +696,8 @@ namespace ASADedicatedManager
                     BtnClearAll.IsEnabled = isRunning;
                     BtnInvert.IsEnabled = isRunning;
                     Restart.IsEnabled = isRunning;
+                    SendRCONMessage.IsEnabled = isRunning;
+                    EnableDestroyWildDinosCheckBox.IsEnabled = true;
                 }
                 CrashDetectionCheckBox.IsChecked = isRunning;
                 if (isRunning)
