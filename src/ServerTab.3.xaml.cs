@@ -803,9 +803,10 @@ namespace ASADedicatedManager
                                 string arkFile = Path.Combine(folder, shootergameSavedFile);
 
                                 Directory.CreateDirectory(folder);
-                                // File.Create truncates an existing file of the same name to zero
-                                // bytes. The empty using block only closes the handle.
-                                using (File.Create(arkFile))
+                                // OpenOrCreate makes the file only when it is missing and leaves
+                                // an existing save as it is. The empty using block only closes the
+                                // handle.
+                                using (new FileStream(arkFile, FileMode.OpenOrCreate))
                                 {
                                 }
 
