@@ -298,6 +298,7 @@ namespace ASADedicatedManager
         /// </summary>
         public void InitializeLogWatcher()
         {
+            isServerStartupComplete = false;
             try
             {
                 // Ensures the log directory and an empty log file exist, because the watcher below
@@ -695,6 +696,8 @@ namespace ASADedicatedManager
                     BtnClearAll.IsEnabled = isRunning;
                     BtnInvert.IsEnabled = isRunning;
                     Restart.IsEnabled = isRunning;
+                    SendRCONMessage.IsEnabled = isRunning;
+                    EnableDestroyWildDinosCheckBox.IsEnabled = true;
                 }
                 CrashDetectionCheckBox.IsChecked = isRunning;
                 if (isRunning)

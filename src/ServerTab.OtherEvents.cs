@@ -584,6 +584,12 @@ namespace ASADedicatedManager
                 ServerPortTextBox.IsEnabled = false;
                 RCONPortTextBox.IsEnabled = false;
                 OverrideIniPortsCheckBox.IsEnabled = false;
+                Launch.IsEnabled = false;
+                Update.IsEnabled = false;
+                OpenRollbackWindow.IsEnabled = false;
+                Validate.IsEnabled = false;
+                Reset.IsEnabled = false;
+                Wipe.IsEnabled = false;
                 StopServer.IsEnabled = true;
                 Restart.IsEnabled = true;
                 KillServer.IsEnabled = true;
@@ -593,8 +599,7 @@ namespace ASADedicatedManager
                 BtnClearAll.IsEnabled = true;
                 BtnInvert.IsEnabled = true;
                 IsServerRunning = true;
-                // Uptime is counted from the moment of reattach, not from the real process start.
-                serverStartTime = DateTime.Now;
+                serverStartTime = storedStartTime;
                 InitializeServerStartTimer();
                 InitializeRconManager();
                 InitializeLogViewer();
