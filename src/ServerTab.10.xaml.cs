@@ -699,6 +699,9 @@ namespace ASADedicatedManager
                     // the millisecond length of the countdown; the parsed minutes value is not
                     // used.
                     timeRemainingBasicrestart = TimeSpan.FromMilliseconds(Convert.ToInt32(selectedItem.Tag));
+                    // Each countdown starts with the full warning set; entries are removed as
+                    // warnings go out.
+                    BasicnotifiedMinutes = new HashSet<int> { 30, 15, 10, 5, 4, 3, 2, 1 };
                     timerBasicrestart.Interval = TimeSpan.FromSeconds(1); // Adjust the interval as needed
                     timerBasicrestart.Start();
                     // The format switches at one hour; "hh" shows only the hours part, so a span
@@ -787,16 +790,18 @@ namespace ASADedicatedManager
 
                 try
                 {
-                    // When the server is not running this returns with the timer still active, so
-                    // each later tick comes back here and shows the message again.
+                    // Stops the ticks before the first check and await, so a second tick cannot
+                    // enter this block; until a restart succeeds and rearms the countdown, the
+                    // button, label and flag say that no restart is scheduled.
+                    timerBasicrestart.Stop();
+                    StartStopTimerButton.Content = "Schedule a server restart";
+                    TimerCountdownLabel.Content = $"Next shutdown not scheduled";
+                    isTimeBasicrestartrRunning = false;
                     if (!IsServerRunning)
                     {
                         ShowMessageModAuto($"Server is not running Exit", true);
                         return;
                     }
-                    // Stops the ticks before the first await, so a second tick cannot enter this
-                    // block while the restart is still in progress.
-                    timerBasicrestart.Stop();
                     await DelayHelper.WaitRandomDelayAsync();
                     ShowMessageModAuto("Attempting to acquire RestartManager semaphore for restarting the server.", true);
                     // Waits up to 14400 seconds (four hours) for the shared restart lock so that
@@ -855,9 +860,6 @@ namespace ASADedicatedManager
                         ShowMessageModAuto($"Failed to restart server with PID {serverProcessId} within allotted time.", true);
                     }
                     TimerCountdownLabel.Content = $"Next shutdown not scheduled";
-                    // Rebuilds the warning set after each restart; entries are removed as warnings
-                    // go out, so the next cycle needs the full set again.
-                    BasicnotifiedMinutes = new HashSet<int> { 30, 15, 10, 5, 4, 3, 2, 1 };
 
                 }
                 catch (Exception ex)
