@@ -94,6 +94,10 @@ namespace ASATools
 
                 StatusTextBlock.Text = "Copying the downloaded files over the server folder...";
                 await Task.Run(() => CopyDirectory(depotPath, ServerPath));
+                // The ACF gets the rolled-back id as InstalledDepots/2430931/manifest, so that
+                // Checkmanifest and SteamCMD see the build now installed.
+                string acfPath = Path.Combine(ServerPath, "steamapps", "appmanifest_2430930.acf");
+                File.WriteAllText(acfPath, Regex.Replace(File.ReadAllText(acfPath), @"(""InstalledDepots""\s*\{(?:[^{}]|\{[^{}]*\})*?""2430931""\s*\{\s*""manifest""\s+"")\d+", "${1}" + manifestId));
                 MessageBox.Show($"The server was rolled back to manifest {manifestId}.", "Rollback Done", MessageBoxButton.OK, MessageBoxImage.Information);
             }
             catch (Exception ex)
