@@ -13,6 +13,7 @@ namespace ASADedicatedManager
         bool IsServerStarting { get; }
         bool IsDiscordBotStartCommand { get; set; }
         bool IsDiscordBotUpdateCommand { get; set; }
+        bool isPremium { get; }
         string GetServerVersion();
         Task Automatic_LaunchServer();
         Task StopServerMethodeAsync();

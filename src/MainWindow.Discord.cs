@@ -220,6 +220,12 @@ Max 450 characters. Only a-z, A-Z, 0-9, spaces and ? @ ! % $ . , / \ : < > * - +
                     case "!update":
                         await RunOnServerTabAsync(channel, argument, $"Updating {argument}...", async serverTab =>
                         {
+                            // Update is a premium button on the tab, so without premium the tab is
+                            // left alone.
+                            if (!serverTab.isPremium)
+                            {
+                                return $"{serverTab.ProfileName} was left alone, because updating needs a premium account.";
+                            }
                             serverTab.IsDiscordBotUpdateCommand = true;
                             try
                             {

@@ -293,12 +293,19 @@ namespace ASADedicatedManager
 
         /// <summary>
         /// A running server is stopped, updated when a newer build is out, and started again; a
-        /// stopped one is only updated.
+        /// stopped one is only updated. Update is a premium button on the tab, so a tab without
+        /// premium is left alone and named in a message at the end.
         /// </summary>
         private async void UpdateAllServersButton_Click(object sender, RoutedEventArgs e)
         {
+            var notPremiumTabs = new List<string>();
             await ForEachServerTabAsync(async serverTab =>
             {
+                if (!serverTab.isPremium)
+                {
+                    notPremiumTabs.Add(serverTab.ProfileName);
+                    return;
+                }
                 serverTab.IsUpdateAllServersButtonClicked = true;
                 try
                 {
@@ -316,6 +323,10 @@ namespace ASADedicatedManager
                     serverTab.IsUpdateAllServersButtonClicked = false;
                 }
             });
+            if (notPremiumTabs.Count > 0)
+            {
+                MessageBox.Show("These servers were left alone, because updating needs a premium account:\n" + string.Join("\n", notPremiumTabs), "Information", MessageBoxButton.OK, MessageBoxImage.Information);
+            }
         }
 
         /// <summary>
