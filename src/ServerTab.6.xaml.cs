@@ -255,7 +255,11 @@ namespace ASADedicatedManager
                 pi.SetValue(profile, isChecked);
             }
 
-            profileManager.SaveProfile(profile, "serverProfil");
+            // The premium gate's unticking is not saved, so the profile keeps the user's choice.
+            if (!isPremiumGateApplying)
+            {
+                profileManager.SaveProfile(profile, "serverProfil");
+            }
             // This runs after the save, so any follow-up work sees the already persisted value.
             AdditionalCheckBoxProcessing(checkBoxName, isChecked);
         }

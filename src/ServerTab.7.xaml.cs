@@ -282,6 +282,8 @@ namespace ASADedicatedManager {
             }
         }
         public bool isPremium { get; set; }
+        // Set while UpdatePremiumStatus unticks the update boxes, so that change is not saved.
+        private bool isPremiumGateApplying;
         public bool IsStartAllServersButtonClicked { get; set; }
         public bool IsUpdateAllServersButtonClicked { get; set; }
         public bool IsDiscordBotStartCommand { get; set; }
@@ -418,10 +420,12 @@ namespace ASADedicatedManager {
                 PerformUpdateCheckBox.IsEnabled = true;
                 await Checkmanifest();
             } else {
+                isPremiumGateApplying = true;
                 AutoUpdateCheckBox.IsChecked = false;
                 AutoUpdateCheckBox.IsEnabled = false;
                 PerformUpdateCheckBox.IsChecked = false;
                 PerformUpdateCheckBox.IsEnabled = false;
+                isPremiumGateApplying = false;
             }
         }
         public async Task Automatic_LaunchServer() {
