@@ -854,7 +854,7 @@ namespace ASADedicatedManager
 
                     if (!serverRestarted)
                     {
-                        ShowMessageModAuto("Error: The server was unable to restart within the 30 seconds allotted time.", true);
+                        ShowMessageModAuto("Error: The server was unable to restart within the 60 seconds allotted time.", true);
                         StartStopTimerButton.Content = "Schedule a server restart";
                         isTimeBasicrestartrRunning = false;
                         ShowMessageModAuto($"Failed to restart server with PID {serverProcessId} within allotted time.", true);

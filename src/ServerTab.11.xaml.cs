@@ -203,8 +203,8 @@ namespace ASADedicatedManager
             await Automatic_LaunchServer();
 
             bool serverRestarted = false;
-            // Up to 60 checks spaced 5 s apart, so about 300 s in all, although the message says
-            // 60 seconds. Stops at the first check that sees the process alive.
+            // Up to 60 checks spaced 5 s apart, so about 300 s in all. Stops at the first check
+            // that sees the process alive.
             for (int attempts = 0; attempts < 60 && !serverRestarted; attempts++)
             {
                 await Task.Delay(5000);  // Attendez 5 seconde3
@@ -217,7 +217,7 @@ namespace ASADedicatedManager
 
             if (!serverRestarted)
             {
-                ShowMessageModAuto("Error the server was unable to restart within the 60 seconds allotted time.", true);
+                ShowMessageModAuto("Error the server was unable to restart within the 300 seconds allotted time.", true);
             }
         }
 

@@ -416,7 +416,7 @@ namespace ASADedicatedManager
 
                         var result = MessageBox.Show(
                             "- This process is critical and irreversible. It will convert non-stored data to stored data, and this change cannot be undone.\n\n" +
-                            "- The server will be automatically launched and then stopped after 30 seconds.\n\n" +
+                            "- The server will be automatically launched and then stopped 60 seconds after it has started.\n\n" +
                             "- Please ensure that the server is stopped before starting this process.\n\n" +
                             "- Do not interrupt the process, wait for the conversion to complete.\n\n" +
                             "- Do you want to proceed?",
@@ -456,13 +456,13 @@ namespace ASADedicatedManager
                             "📌 Conversion Process Overview 📌\n\n" +
                             "This process converts non-stored data into stored data, which is irreversible. Please follow these steps carefully:\n\n" +
                             "1️⃣ Ensure the server is stopped before starting the conversion.\n" +
-                            "2️⃣ The server will automatically launch and the system will wait up to 5 minutes (300 seconds) for it to fully start.\n" +
+                            "2️⃣ The server will automatically launch and the system will wait up to 1 hour (3600 seconds) for it to fully start.\n" +
                             "3️⃣ Once the server is running, the system will wait an additional 60 seconds to ensure stability.\n" +
                             "4️⃣ After this delay, the server will be automatically stopped.\n" +
                             "5️⃣ The conversion process will be finalized, and the system will enforce the new storage mode.\n\n" +
                             "⚠ Important Notes:\n" +
                             " - Do not interrupt the process.\n" +
-                            " - If the server does not start within 5 minutes, an error will be displayed.\n" +
+                            " - If the server does not start within 1 hour, an error will be displayed.\n" +
                             " - If an issue occurs, use the Emergency Unlock feature only as a last resort.\n\n" +
                             "✅ Once completed successfully, the 'Use Store' option will be locked to prevent further modifications.",
                             "Conversion Information",
@@ -483,8 +483,7 @@ namespace ASADedicatedManager
                             conversionProgressBar.Visibility = Visibility.Visible;
                             conversionProgressBar.Value = 0;
                             // 3660 seconds matches the polling cap: 720 polls × 5 s = 3600 s, plus
-                            // the 60 s stabilisation phase. The dialog text says 5 minutes, but
-                            // the loop waits up to an hour.
+                            // the 60 s stabilisation phase.
                             conversionProgressBar.Maximum = 3660;
 
                             var processStart = DateTime.Now;
@@ -563,7 +562,7 @@ namespace ASADedicatedManager
                                 mainWindow.Topmost = originalTopmost;
                                 conversionProgressBar.Visibility = Visibility.Collapsed;
                                 MessageBox.Show(
-                                    "The server did not start within the allocated time (5 minutes). Please check the server logs.",
+                                    "The server did not start within the allocated time (1 hour). Please check the server logs.",
                                     "Server Startup Error",
                                     MessageBoxButton.OK,
                                     MessageBoxImage.Error
