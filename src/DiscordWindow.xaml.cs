@@ -168,13 +168,13 @@ Max 450 characters. Only Lowercase letters (a-z), Uppercase letters (A-Z), Numbe
         /// </summary>
         private async void ActivateBotCheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            // The same handler serves Checked and Unchecked, so this check also runs when the bot
-            // is being turned off.
-            if (string.IsNullOrEmpty(BotTokenTextBox.Text) || string.IsNullOrEmpty(DiscordUserIdTextBox.Text) || string.IsNullOrEmpty(DiscordUserIdTextBox.Text))
+            // The same handler serves Checked and Unchecked; the fields are checked only when the
+            // bot is being turned on.
+            if (ActivateBotCheckBox.IsChecked == true && (string.IsNullOrEmpty(BotTokenTextBox.Text) || string.IsNullOrEmpty(DiscordUserIdTextBox.Text) || string.IsNullOrEmpty(DiscordUserIdTextBox.Text)))
             {
                 MessageBox.Show("Bot Token and Discord User ID cannot be empty.");
-                // Resetting IsChecked raises Unchecked, which re-enters this handler while the
-                // fields are still empty, shows the message again, and stops on this same check.
+                // Resetting IsChecked raises Unchecked, which re-enters this handler on the stop
+                // path.
                 ActivateBotCheckBox.IsChecked = false;
                 return;
             }
