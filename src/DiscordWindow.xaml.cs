@@ -24,12 +24,6 @@ namespace ASADedicatedManager
         /// </summary>
         public bool IsClosing { get; private set; } = false;
 
-        /// <summary>
-        /// Starts locked; each press of the unlock button flips this and swaps the enabled state of
-        /// the inputs.
-        /// </summary>
-        private bool isLocked = true;
-
         public DiscordWindow(MainWindow mainWindow)
         {
             InitializeComponent();
@@ -117,8 +111,7 @@ Max 450 characters. Only Lowercase letters (a-z), Uppercase letters (A-Z), Numbe
             DiscordUserIdTextBox.IsEnabled = !activateBot;
             ChannelIdTextBox.IsEnabled = !activateBot;
             SaveBotInfos.IsEnabled = !activateBot;
-            // This label follows the saved ActivateBot flag, but isLocked always starts true, so
-            // the first press of the button unlocks no matter what the label says.
+            // This label follows the saved ActivateBot flag, as the inputs do.
             EmergencyUnlock.Content = activateBot ? "Manual Unlock" : "Manual Lock";
 
             UpdateActivateBotCheckBoxState();
@@ -329,7 +322,8 @@ Max 450 characters. Only Lowercase letters (a-z), Uppercase letters (A-Z), Numbe
         private void EmergencyUnlock_Click(object sender, RoutedEventArgs e)
         {
             // This toggles the inputs only; it does not stop or start the bot.
-            if (isLocked)
+            // The inputs' own state decides, since the bot activation also locks and unlocks them.
+            if (!BotTokenTextBox.IsEnabled)
             {
                 // Unlock the inputs
                 BotTokenTextBox.IsEnabled = true;
@@ -347,9 +341,6 @@ Max 450 characters. Only Lowercase letters (a-z), Uppercase letters (A-Z), Numbe
                 SaveBotInfos.IsEnabled = false;
                 EmergencyUnlock.Content = "Manual Unlock";
             }
-
-            // Toggle isLocked for the next press
-            isLocked = !isLocked;
         }
         #endregion
 
