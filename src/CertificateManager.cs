@@ -53,7 +53,7 @@ namespace ASADedicatedManager
                 // Save the new certificate to a file
                 File.WriteAllBytes(certFilePath, newCert.Export(X509ContentType.Pfx, CertificatePassword));
 
-                // The order is create, install in the user store, then save, so a failed write
+                // The order is create, install in the machine store, then save, so a failed write
                 // still leaves the certificate installed and the next run creates and installs
                 // another one.
                 return newCert;
@@ -94,14 +94,14 @@ namespace ASADedicatedManager
                 X509Certificate2 exportableCert = new X509Certificate2(
                     certificate.Export(X509ContentType.Pfx, CertificatePassword),
                     CertificatePassword,
-                    X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet)
+                    X509KeyStorageFlags.Exportable | X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.PersistKeySet)
                 {
                     FriendlyName = "ASADedicatedManager Self-Signed Certificate"
                 };
 
                 // A certificate built by CreateSelfSigned holds an ephemeral key, so it is
                 // round-tripped through PFX with PersistKeySet to get a key that can be exported
-                // and stored.
+                // and stored, kept in the machine key set where the https binding can reach it.
                 return exportableCert;
             }
         }
@@ -111,8 +111,8 @@ namespace ASADedicatedManager
         /// </summary>
         public static void InstallCertificate(X509Certificate2 certificate)
         {
-            // Installs into CurrentUser\My, which needs no elevation.
-            using (X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
+            // Installs into LocalMachine\My, where the https binding looks; this needs an administrator.
+            using (X509Store store = new X509Store(StoreName.My, StoreLocation.LocalMachine))
             {
                 store.Open(OpenFlags.ReadWrite);
                 store.Add(certificate);
