@@ -1,6 +1,7 @@
 // Stand-in for the maker's shop (api.shop.example) and its site (shop.example): checkout
 // sessions, cancellation and the pages a checkout returns to. No payment can be made: the checkout
-// page only says so and links to the cancel page, so the subscription status stays unpaid.
+// page only says so and links to the cancel page, so the subscription status stays unpaid and a
+// cancellation finds no subscription.
 using System.Collections.Concurrent;
 using System.Net;
 
@@ -12,13 +13,11 @@ namespace StandIns
 
         private readonly ConcurrentDictionary<string, string> cancelUrls = new(); // checkout session -> cancel URL
         private readonly AuthStandIn auth;
-        private readonly LicenceStandIn licence;
         private readonly string baseUrl;
 
         public ShopStandIn(StandInServer server)
         {
             auth = server.Auth;
-            licence = server.Licence;
             baseUrl = server.BaseUrl;
             server.Route("POST", "/api/stripe/create-checkout-session", (request, body) => CreateCheckout(auth.EmailOfToken(StandInServer.BearerToken(request)), StandInServer.Read<CheckoutRequest>(body)));
             server.Route("GET", "/checkout", (request, _) => Checkout(request.QueryString["session"]));
@@ -53,9 +52,7 @@ namespace StandIns
         {
             if (email == null)
                 return StandInServer.Error(401, "Invalid or expired token.");
-            if (!licence.CancelAtPeriodEnd(email))
-                return StandInServer.Error(400, "You have no active subscription to cancel.");
-            return StandInServer.Json(200, new { Message = "Your subscription will end at the close of the current period." });
+            return StandInServer.Error(400, "You have no active subscription to cancel.");
         }
     }
 }

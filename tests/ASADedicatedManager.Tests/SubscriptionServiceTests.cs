@@ -63,18 +63,6 @@ namespace ASADedicatedManager.Tests
         }
 
         [Fact]
-        public async Task UserMarkedPaidIsActive()
-        {
-            server.Licence.MarkPaid(await SignIn());
-
-            var status = await SubscriptionService.GetSubscriptionStatus();
-
-            Assert.Equal("active", status.SubscriptionStatus);
-            Assert.True(status.NextBillingDate > DateTime.UtcNow);
-            Assert.Equal(LicenceStandIn.MonthlyPrice, status.AmountPaid);
-        }
-
-        [Fact]
         public async Task StaleTokenIsRefreshedAndTheRequestRetried()
         {
             string email = await SignIn();
