@@ -14,7 +14,8 @@ namespace ASADedicatedManager.Tests
         [Fact]
         public void OnlyTheEnabledCoresAreApplied()
         {
-            using var process = Process.Start("sleep", "5");
+            // sort exists on Windows and Linux and waits for the end of its input, which is held open.
+            using var process = Process.Start(new ProcessStartInfo("sort") { RedirectStandardInput = true });
             try
             {
                 ProductionProcessAffinityManager.SetProcessAffinity(process, new Dictionary<int, bool> { [0] = true });
