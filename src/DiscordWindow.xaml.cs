@@ -24,12 +24,6 @@ namespace ASADedicatedManager
         /// </summary>
         public bool IsClosing { get; private set; } = false;
 
-        /// <summary>
-        /// Starts locked; each press of the unlock button flips this and swaps the enabled state of
-        /// the inputs.
-        /// </summary>
-        private bool isLocked = true;
-
         public DiscordWindow(MainWindow mainWindow)
         {
             InitializeComponent();
@@ -117,8 +111,7 @@ Max 450 characters. Only Lowercase letters (a-z), Uppercase letters (A-Z), Numbe
             DiscordUserIdTextBox.IsEnabled = !activateBot;
             ChannelIdTextBox.IsEnabled = !activateBot;
             SaveBotInfos.IsEnabled = !activateBot;
-            // This label follows the saved ActivateBot flag, but isLocked always starts true, so
-            // the first press of the button unlocks no matter what the label says.
+            // This label follows the saved ActivateBot flag, as the inputs do.
             EmergencyUnlock.Content = activateBot ? "Manual Unlock" : "Manual Lock";
 
             UpdateActivateBotCheckBoxState();
@@ -168,13 +161,13 @@ Max 450 characters. Only Lowercase letters (a-z), Uppercase letters (A-Z), Numbe
         /// </summary>
         private async void ActivateBotCheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            // The same handler serves Checked and Unchecked, so this check also runs when the bot
-            // is being turned off.
-            if (string.IsNullOrEmpty(BotTokenTextBox.Text) || string.IsNullOrEmpty(DiscordUserIdTextBox.Text) || string.IsNullOrEmpty(DiscordUserIdTextBox.Text))
+            // The same handler serves Checked and Unchecked; the fields are checked only when the
+            // bot is being turned on.
+            if (ActivateBotCheckBox.IsChecked == true && (string.IsNullOrEmpty(BotTokenTextBox.Text) || string.IsNullOrEmpty(DiscordUserIdTextBox.Text) || string.IsNullOrEmpty(DiscordUserIdTextBox.Text)))
             {
                 MessageBox.Show("Bot Token and Discord User ID cannot be empty.");
-                // Resetting IsChecked raises Unchecked, which re-enters this handler while the
-                // fields are still empty, shows the message again, and stops on this same check.
+                // Resetting IsChecked raises Unchecked, which re-enters this handler on the stop
+                // path.
                 ActivateBotCheckBox.IsChecked = false;
                 return;
             }
@@ -329,7 +322,8 @@ Max 450 characters. Only Lowercase letters (a-z), Uppercase letters (A-Z), Numbe
         private void EmergencyUnlock_Click(object sender, RoutedEventArgs e)
         {
             // This toggles the inputs only; it does not stop or start the bot.
-            if (isLocked)
+            // The inputs' own state decides, since the bot activation also locks and unlocks them.
+            if (!BotTokenTextBox.IsEnabled)
             {
                 // Unlock the inputs
                 BotTokenTextBox.IsEnabled = true;
@@ -347,9 +341,6 @@ Max 450 characters. Only Lowercase letters (a-z), Uppercase letters (A-Z), Numbe
                 SaveBotInfos.IsEnabled = false;
                 EmergencyUnlock.Content = "Manual Unlock";
             }
-
-            // Toggle isLocked for the next press
-            isLocked = !isLocked;
         }
         #endregion
 
