@@ -189,10 +189,11 @@ namespace ASADedicatedManager
         /// <summary>
         /// Starts the periodic full backup. The interval is the first number of the selected
         /// BackupIntervalComboBox item, in minutes. Also called with (null, null) when the server
-        /// starts.
+        /// starts; then it starts only if EnableBackupCheckBox is ticked.
         /// </summary>
         private void StartBackupTimerButton_Click(object sender, RoutedEventArgs e)
         {
+            if (sender == null && EnableBackupCheckBox.IsChecked != true) return;
             int minutes = 0;
             if (BackupIntervalComboBox.SelectedItem is ComboBoxItem selectedItem)
             {
