@@ -171,7 +171,7 @@ namespace ASADedicatedManager
 
         /// <summary>
         /// Locks the manual backup while a full backup runs. Once it is over, the backup list
-        /// shows the new zip.
+        /// shows the new zip and the Dashboard's Save world and Stop server buttons work again.
         /// </summary>
         private void UpdateButtonsState(bool enabled)
         {
@@ -179,6 +179,8 @@ namespace ASADedicatedManager
             if (enabled)
             {
                 LoadFullBackups();
+                DashboardCtrl.gamecmdbutton.IsEnabled = true;
+                DashboardCtrl.serstopbutton.IsEnabled = true;
             }
         }
 
