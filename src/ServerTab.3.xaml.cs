@@ -469,6 +469,7 @@ namespace ASADedicatedManager
                         break;
                     }
                 }
+                DashboardCtrl.NumberBackups.Text = ((ComboBoxItem)BackupfilesToKeepComboBox.SelectedItem).Content.ToString();
                 // Same fallback as above with 10 as the default. The match is done against the
                 // number's text, e.g. "10".
                 int BackupPlayerProfileFilesToKeep = profileSetting.BackupPlayerProfileFilesToKeep > 0 ? profileSetting.BackupPlayerProfileFilesToKeep : 10;

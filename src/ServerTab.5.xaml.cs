@@ -772,6 +772,7 @@ namespace ASADedicatedManager
                     // int.Parse throws on text that is not a number. The catch below then shows
                     // the error and the profile is left unchanged.
                     int selectedValue = int.Parse(selectedItem.Content.ToString());
+                    DashboardCtrl.NumberBackups.Text = selectedValue.ToString();
 
                     UserProfile profile = profileManager.LoadProfile("serverProfil") ?? new UserProfile();
                     profile.BackupFilesToKeep = selectedValue;
