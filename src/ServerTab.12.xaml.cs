@@ -393,7 +393,7 @@ namespace ASADedicatedManager
 
         /// <summary>
         /// Manual player-profile backup. It requires a selected map and an authenticated RCON
-        /// connection, saves the world, then zips the profile file.
+        /// connection, saves the world, then zips each player's profile file of the map.
         /// </summary>
         private async void BackupPlayerProfileManualButton_Click(object sender, RoutedEventArgs e)
         {
@@ -407,99 +407,52 @@ namespace ASADedicatedManager
                 AddLog("No RCON connection established.");
                 return;
             }
-            else
-            { 
-            // Save the world
-            await _rconManager.SendCommandAsync("saveworld");
-            // Waits 10 seconds so the save can finish before the profile file is read.
-            await Task.Delay(10000); // Wait for 10 seconds
-            }
-
-            // Get Map Name
-            string selectedMapName = MapFoldersComboBox.SelectedItem.ToString();
-           
-
-            // Find the backup folder
-            string backupDir = BackupFolderTextBox.Text;
-
-            // Path to the Data folder for the selected map
-            string profileFilePath = System.IO.Path.Combine(GetMapDirectoryPath(), selectedMapName, "Saved", "SavedArks", "", selectedMapName + ".arkprofile");
-            if (!File.Exists(profileFilePath))
+            try
             {
-                AddLog("Profile file not found: " + profileFilePath);
-                return;
-            }
-            else
-            {
-                // IOException, such as the file still being locked by the server, triggers up to 4
-                // attempts 5 seconds apart. Any other outcome, including success, a JSON parse
-                // error, or the file vanishing, leaves the loop at once via break.
-                const int maxRetries = 4;
-                const int delayMilliseconds = 5000; // 5 second delay
+                // Save the world
+                await _rconManager.SendCommandAsync("saveworld");
+                // Waits 10 seconds so the save can finish before the profile files are read.
+                await Task.Delay(10000); // Wait for 10 seconds
 
-                for (int retryCount = 0; retryCount < maxRetries; retryCount++)
+                // Get Map Name
+                string selectedMapName = MapFoldersComboBox.SelectedItem.ToString();
+
+                // Find the backup folder
+                string backupDir = BackupFolderTextBox.Text;
+
+                bool isPlayerProfileFilesToKeepValid = false;
+                int playerProfileFilesToKeep = 0;
+                if (BackupPlayerProfileFilesToKeepComboBox.SelectedItem is System.Windows.Controls.ComboBoxItem selectedItem)
                 {
-                    try
+                    isPlayerProfileFilesToKeepValid = int.TryParse(selectedItem.Content.ToString(), out playerProfileFilesToKeep);
+                }
+
+                // Players' profiles are {map dir}\{map}\{id}.arkprofile, as SavePlayerProfile reads them.
+                string mapDirPath = Path.Combine(GetMapDirectoryPath(), selectedMapName);
+                string[] profileFilePaths = Directory.GetFiles(mapDirPath, "*.arkprofile");
+                if (profileFilePaths.Length == 0)
+                {
+                    AddLog("Profile file not found in: " + mapDirPath);
+                }
+                foreach (string profileFilePath in profileFilePaths)
+                {
+                    string zipFilePath = await CreatePlayerProfileBackupZip(profileFilePath, selectedMapName, backupDir);
+
+                    // Delete old backups based on the number to keep
+                    if (isPlayerProfileFilesToKeepValid)
                     {
-                        if (File.Exists(profileFilePath))
-                        {
-                            // Read the JSON from the local file
-                            string localProfileDataJson = File.ReadAllText(profileFilePath);
-                            try
-                            {
-                                // Deserialize the JSON into a .NET object
-                                dynamic localProfileData = JsonConvert.DeserializeObject(localProfileDataJson);
-
-                                if (localProfileData != null)
-                                {
-                                    bool isPlayerProfileFilesToKeepValid = false;
-                                    int playerProfileFilesToKeep = 0;
-
-                                    if (BackupPlayerProfileFilesToKeepComboBox.SelectedItem is System.Windows.Controls.ComboBoxItem selectedItem)
-                                    {
-                                        isPlayerProfileFilesToKeepValid = int.TryParse(selectedItem.Content.ToString(), out playerProfileFilesToKeep);
-                                    }
-
-                                    string zipFilePath = await CreatePlayerProfileBackupZip(profileFilePath, selectedMapName, backupDir);
-
-                                    // Delete old backups based on the number to keep
-                                    if (isPlayerProfileFilesToKeepValid)
-                                    {
-                                        DeleteOldPlayerProfileBackups(Path.GetDirectoryName(zipFilePath), playerProfileFilesToKeep, Path.GetFileNameWithoutExtension(profileFilePath));
-                                    }
-                                    else
-                                    {
-                                        AddLog("Error: 'ArkPlayerProfile Files to Keep' combobox isn't valid. Unable to delete old backups.");
-                                    }
-                                }
-                            
-                                else
-                                {
-                                    AddLog("Local profile data is empty.");
-                                }
-
-                                LoadPlayerProfileBackups();
-                            }
-                            
-                            catch (JsonReaderException ex)
-                            {
-                                AddLog("Error reading JSON data from API response: " + ex.Message);
-                            }
-
-                            break; // Exit the loop if successful
-                        }
-                        else
-                        {
-                            AddLog("Profile file not found: " + profileFilePath);
-                            break; // Exit the loop if the file doesn't exist
-                        }
+                        DeleteOldPlayerProfileBackups(Path.GetDirectoryName(zipFilePath), playerProfileFilesToKeep, Path.GetFileNameWithoutExtension(profileFilePath));
                     }
-                    catch (IOException ex)
+                    else
                     {
-                        AddLog($"Error reading the file (attempt {retryCount + 1}/{maxRetries}): {ex.Message}");
-                        await Task.Delay(delayMilliseconds); // Wait before retrying
+                        AddLog("Error: 'ArkPlayerProfile Files to Keep' combobox isn't valid. Unable to delete old backups.");
                     }
                 }
+                LoadPlayerProfileBackups();
+            }
+            catch (Exception ex)
+            {
+                AddLog("Error during the player profile backup: " + ex.Message);
             }
         }
         #endregion
