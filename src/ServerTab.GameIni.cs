@@ -114,9 +114,9 @@ namespace ASADedicatedManager
             ResetSearchGame();
 
             LoadDataFromIniFile();
-            LoadDataFromIniFilItemMax();
+            RefreshDataGridFromIni();
             LoadDataFromIniFileNPCReplacements();
-            LoadDataFromIniFilePlayerBaseStats();
+            RefreshPlayerStatDataGrid_ButtonClick(sender, e);
             LoadPerLevelPlayerStats();
         }
 
