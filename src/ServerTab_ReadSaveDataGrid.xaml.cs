@@ -688,6 +688,7 @@ namespace ASADedicatedManager
                 // The checkboxes are recomputed from the found-sets, so any flag left true on a
                 // row not present in the file is turned off.
                 UpdateCheckboxStatesAfterLoading();
+                UpdateSelectedCreatureInModels();
             }
             catch (Exception ex)
             {
@@ -722,6 +723,7 @@ namespace ASADedicatedManager
                     statMultipliers.Add(newModel);
                 }
             }
+            UpdateSelectedCreatureInModels();
 
             // Ensure only the first row is selected after adding a new row from the shortcut
             if (StatMultipliersDataGrid.Items.Count > 0)
