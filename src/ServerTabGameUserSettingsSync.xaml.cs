@@ -98,6 +98,9 @@ namespace ASADedicatedManager
         private void LoadSettingsFromSourceFile()
         {
             FileIniDataParser parser = new FileIniDataParser();
+            // Read like the targets, so repeated keys (as in [Beacon]) keep their last value.
+            parser.Parser.Configuration.AllowDuplicateKeys = true;
+            parser.Parser.Configuration.OverrideDuplicateKeys = true;
             IniData data;
             try
             {
@@ -309,6 +312,15 @@ namespace ASADedicatedManager
             FileIniDataParser parser = new FileIniDataParser();
             IniData destData;
 
+            // Configure the parser to handle INI files with ini with duplicate keys and remove '=' spacing.
+            parser.Parser.Configuration.AllowDuplicateKeys = true;
+            // A key that appears more than once keeps its last value, and that single value is
+            // what gets written back.
+            parser.Parser.Configuration.OverrideDuplicateKeys = true;
+            // With an empty spacer the output is written as "key=value", with no spaces around
+            // "=".
+            parser.Parser.Configuration.AssigmentSpacer = "";
+
             try
             {
                 // This first read exists only to check that the file parses before anything is
@@ -382,15 +394,6 @@ namespace ASADedicatedManager
                     firstSectionLines.Add(line);
                 }
             }
-
-            // Configure the parser to handle INI files with ini with duplicate keys and remove '=' spacing.
-            parser.Parser.Configuration.AllowDuplicateKeys = true;
-            // A key that appears more than once keeps its last value, and that single value is
-            // what gets written back.
-            parser.Parser.Configuration.OverrideDuplicateKeys = true;
-            // With an empty spacer the output is written as "key=value", with no spaces around
-            // "=".
-            parser.Parser.Configuration.AssigmentSpacer = "";
 
             // Now parse the cleaned lines without Beacon's lines.
             IniData sectionData = parser.Parser.Parse(string.Join("\n", firstSectionLines));
