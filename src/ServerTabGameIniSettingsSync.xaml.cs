@@ -688,8 +688,8 @@ namespace ASADedicatedManager
             foreach (var line in iniContent)
             {
                 // Once "[Beacon]" is seen, every following line is collected until the next
-                // header. That header line is collected too, and collection stops there. The block
-                // is written back at the very end of the file.
+                // header. That header stays with the parsed content, and collection stops there.
+                // The block is written back at the very end of the file.
                 if (line.StartsWith("[Beacon]"))
                 {
                     isBeaconPresent = true; // Start isolating Beacon sections
@@ -706,7 +706,6 @@ namespace ASADedicatedManager
                     else if (line.StartsWith("["))
                     {
                         isBeaconPresent = false; // Stop isolating Beacon sections
-                        beaconSectionContent.Add(line);
                     }
                     else
                     {
