@@ -211,9 +211,9 @@ namespace ASADedicatedManager
                 return;
             }
 
-            // The same overwrite warning appears in both modes, although Merge keeps the
-            // destination's own mods.
-            var result = MessageBox.Show("The destination file(s) will be overwritten, and the mods in these profiles will be replaced by the current ones. Do you want to continue?", "Warning", MessageBoxButton.YesNo, MessageBoxImage.Warning);
+            var result = MessageBox.Show(MergeModsRadioButton.IsChecked == true
+                ? "The selected mods will be added to the mods of these profiles, which keep their own mods. Do you want to continue?"
+                : "The destination file(s) will be overwritten, and the mods in these profiles will be replaced by all the mods of the source profile. Do you want to continue?", "Warning", MessageBoxButton.YesNo, MessageBoxImage.Warning);
 
             if (result != MessageBoxResult.Yes)
             {
