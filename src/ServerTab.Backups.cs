@@ -171,7 +171,7 @@ namespace ASADedicatedManager
 
         /// <summary>
         /// Locks the manual backup while a full backup runs. Once it is over, the backup list
-        /// shows the new zip.
+        /// shows the new zip and the Dashboard's Save world and Stop server buttons work again.
         /// </summary>
         private void UpdateButtonsState(bool enabled)
         {
@@ -179,6 +179,8 @@ namespace ASADedicatedManager
             if (enabled)
             {
                 LoadFullBackups();
+                DashboardCtrl.gamecmdbutton.IsEnabled = true;
+                DashboardCtrl.serstopbutton.IsEnabled = true;
             }
         }
 
@@ -189,10 +191,11 @@ namespace ASADedicatedManager
         /// <summary>
         /// Starts the periodic full backup. The interval is the first number of the selected
         /// BackupIntervalComboBox item, in minutes. Also called with (null, null) when the server
-        /// starts.
+        /// starts; then it starts only if EnableBackupCheckBox is ticked.
         /// </summary>
         private void StartBackupTimerButton_Click(object sender, RoutedEventArgs e)
         {
+            if (sender == null && EnableBackupCheckBox.IsChecked != true) return;
             int minutes = 0;
             if (BackupIntervalComboBox.SelectedItem is ComboBoxItem selectedItem)
             {
