@@ -767,16 +767,26 @@ namespace ASADedicatedManager
             {
                 // StreamWriter truncates the file, and everything written below replaces the
                 // original. The order is: parsed settings, the destination's own special lines,
-                // then new special lines, then the Beacon block. The appended lines therefore
-                // follow the last section the parser writes.
+                // then new special lines, then the Beacon block.
                 using (var streamWriter = new StreamWriter(destinationFilePath))
                 {
                     parser.WriteData(streamWriter, destinationData);
                 }
 
-                // Append special lines to the end of the file
-                File.AppendAllLines(destinationFilePath, specialLinesInDestination);
-                File.AppendAllLines(destinationFilePath, specialLinesToAdd);
+                // Special lines are game mode settings, so they go inside the shootergamemode
+                // section, before the next section header; without that section it is added at
+                // the end of the file.
+                var specialLines = specialLinesInDestination.Concat(specialLinesToAdd).ToList();
+                var writtenLines = File.ReadAllLines(destinationFilePath).ToList();
+                int sectionIndex = writtenLines.FindIndex(line => line.Trim().Equals("[/script/shootergame.shootergamemode]", StringComparison.OrdinalIgnoreCase));
+                if (sectionIndex == -1 && specialLines.Count > 0)
+                {
+                    writtenLines.Add("[/script/shootergame.shootergamemode]");
+                    sectionIndex = writtenLines.Count - 1;
+                }
+                int insertIndex = sectionIndex == -1 ? -1 : writtenLines.FindIndex(sectionIndex + 1, line => line.StartsWith("[") && line.EndsWith("]"));
+                writtenLines.InsertRange(insertIndex == -1 ? writtenLines.Count : insertIndex, specialLines);
+                File.WriteAllLines(destinationFilePath, writtenLines);
 
                 // Append Beacon section to the end of the file
                 File.AppendAllLines(destinationFilePath, beaconSectionContent);
