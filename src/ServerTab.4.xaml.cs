@@ -319,6 +319,8 @@ namespace ASADedicatedManager
                     if (line.StartsWith("NPCReplacements=("))
                     {
                         ParseAndAddToDataGridsNPCReplacements(line);
+                        // Without creature data no line can be read, and the first one has said so.
+                        if (!allCreatures.Any()) break;
                     }
                 }
 
@@ -332,8 +334,8 @@ namespace ASADedicatedManager
 
         private void ParseAndAddToDataGridsNPCReplacements(string line)
         {
-            // Each matching line shows this message once when the creature list is empty, so a
-            // file with many replacements shows many boxes.
+            // The loader stops after the first line when the creature list is empty, so this
+            // message shows once.
             if (!allCreatures.Any())
             {
                 MessageBox.Show("Creature data is not loaded or is empty.");
@@ -353,16 +355,20 @@ namespace ASADedicatedManager
                 string fromClassName = match.Groups[1].Value;
                 string toClassName = match.Groups[2].Value;
 
-                // The class name must equal EntityID exactly, case included. A line naming a
-                // creature missing from the CSV is not added, so saving again drops it from
-                // Game.ini.
+                // The class name must equal EntityID exactly, case included. A creature missing
+                // from the CSV, such as a modded one, is added to the list under its class name,
+                // so the line is shown and saving keeps it in Game.ini.
                 var fromCreature = allCreatures.FirstOrDefault(c => c.EntityID == fromClassName);
-                var toCreature = allCreatures.FirstOrDefault(c => c.EntityID == toClassName);
-
-                if (fromCreature == null || toCreature == null)
+                if (fromCreature == null)
                 {
-                    MessageBox.Show($"One or both creatures not found: {fromClassName}, {toClassName}");
-                    return;
+                    fromCreature = new CreatureInfo { Name = fromClassName, EntityID = fromClassName };
+                    allCreatures.Add(fromCreature);
+                }
+                var toCreature = allCreatures.FirstOrDefault(c => c.EntityID == toClassName);
+                if (toCreature == null)
+                {
+                    toCreature = new CreatureInfo { Name = toClassName, EntityID = toClassName };
+                    allCreatures.Add(toCreature);
                 }
 
                 var model = new NpcReplacementModel(allCreatures)
@@ -467,8 +473,8 @@ namespace ASADedicatedManager
                 }
 
                 int sectionIndex = lines.FindIndex(line => line.Trim().Equals("[/script/shootergame.shootergamemode]", StringComparison.OrdinalIgnoreCase));
-                // If the file has no [/script/shootergame.shootergamemode] section, nothing is
-                // changed here, and the file is written back as it was read.
+                // If the file has no [/script/shootergame.shootergamemode] section, it is appended
+                // with the replacements, as the crafting-cost save does.
                 if (sectionIndex != -1)
                 {
                     // Removes every NPCReplacements line that sits below the section header,
@@ -489,6 +495,14 @@ namespace ASADedicatedManager
                     {
                         string newLine = $"NPCReplacements=(FromClassName=\"{model.FromCreature.EntityID}\",ToClassName=\"{model.ToCreature.EntityID}\")";
                         lines.Insert(insertIndex++, newLine);
+                    }
+                }
+                else
+                {
+                    lines.Add("[/script/shootergame.shootergamemode]");
+                    foreach (var model in npcReplacementModels)
+                    {
+                        lines.Add($"NPCReplacements=(FromClassName=\"{model.FromCreature.EntityID}\",ToClassName=\"{model.ToCreature.EntityID}\")");
                     }
                 }
 
@@ -769,7 +783,7 @@ namespace ASADedicatedManager
                         var requirementRow = new CraftingRequirementRowModel(new List<ItemClassInfo> { itemClassInfo })
                         {
                             SelectedResourceItem = itemClassInfo,
-                            BaseResourceRequirement = baseResourceRequirement.ToString("F1", CultureInfo.InvariantCulture),
+                            BaseResourceRequirement = baseResourceRequirement.ToString("0.0#####", CultureInfo.InvariantCulture),
                             CraftingRequireExactResourceType = craftingRequireExactResourceType
                         };
 
@@ -792,13 +806,13 @@ namespace ASADedicatedManager
             {
                 // A requirement whose amount does not parse as a number is left out of the line
                 // without warning. If all of them fail, the line ends with
-                // BaseCraftingResourceRequirements=().
-                bool parseSuccess = double.TryParse(requirement.BaseResourceRequirement, NumberStyles.Any, CultureInfo.InvariantCulture, out double baseResourceRequirement);
+                // BaseCraftingResourceRequirements=(). A decimal comma is read as a decimal point.
+                bool parseSuccess = double.TryParse(requirement.BaseResourceRequirement?.Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out double baseResourceRequirement);
                 if (parseSuccess)
                 {
-                    // "0.0" writes at least one decimal place, so 5 becomes "5.0" and 2.25 becomes
-                    // "2.3".
-                    string formattedBaseResourceRequirement = baseResourceRequirement.ToString("0.0", CultureInfo.InvariantCulture);
+                    // "0.0#####" writes at least one decimal place and keeps up to six, so 5
+                    // becomes "5.0" and 2.25 stays "2.25".
+                    string formattedBaseResourceRequirement = baseResourceRequirement.ToString("0.0#####", CultureInfo.InvariantCulture);
                     // A bool becomes "True" or "False" in a string, which matches the (True|False)
                     // pattern used when reading.
                     string formattedLine = $"(ResourceItemTypeString=\"{requirement.SelectedResourceItem.ClassName}\",BaseResourceRequirement={formattedBaseResourceRequirement},bCraftingRequireExactResourceType={requirement.CraftingRequireExactResourceType})";
