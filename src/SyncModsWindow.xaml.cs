@@ -222,6 +222,7 @@ namespace ASADedicatedManager
             }
 
             LogMessage("Starting mod synchronization...");
+            bool allSynchronized = true;
 
             foreach (string profilePath in selectedProfiles)
             {
@@ -235,12 +236,18 @@ namespace ASADedicatedManager
                 catch (Exception ex)
                 {
                     LogMessage("Error syncing to profile " + profilePath + ": " + ex.Message);
+                    allSynchronized = false;
                 }
             }
 
             LogMessage("Mod synchronization completed.");
+            // When a profile failed, the window stays open so its log shows which one.
+            if (!allSynchronized)
+            {
+                MessageBox.Show("Some profiles could not be synchronized. See the log for details.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             MessageBox.Show("Mods have been synchronized.\nDon't forget to click on the reload mods button of the synchronized profile(s) to see the synchronization appear !", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
-            // The window closes after reporting success, even when some profiles logged errors.
             this.Close();
         }
 
@@ -250,11 +257,12 @@ namespace ASADedicatedManager
             string destinationProfilePathLocal = destinationProfilePath;
 
             // The source file is read again from disk here, not taken from the list loaded at
-            // startup, so Replace copies what the file holds now.
+            // startup, so Replace copies what the file holds now. Each failure below is thrown on
+            // to SyncButton_Click, which logs the profile as failed.
             if (!File.Exists(sourceProfilePath))
             {
                 MessageBox.Show($"Source mod file not found: {sourceProfilePath}", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
+                throw new FileNotFoundException("Source mod file not found.", sourceProfilePath);
             }
 
             List<ServerTab.ModInfo> sourceMods;
@@ -263,14 +271,16 @@ namespace ASADedicatedManager
             try
             {
                 sourceMods = JsonConvert.DeserializeObject<List<ServerTab.ModInfo>>(File.ReadAllText(sourceProfilePath)) ?? new List<ServerTab.ModInfo>();
-                // A destination file that is missing or not valid JSON stops this profile before
-                // anything is written, even in Replace mode, where its contents would not be used.
-                destinationMods = JsonConvert.DeserializeObject<List<ServerTab.ModInfo>>(File.ReadAllText(destinationProfilePathLocal)) ?? new List<ServerTab.ModInfo>();
+                // The destination is read only in Merge mode, where its mods are kept; in Replace
+                // mode a missing or broken destination file is simply overwritten.
+                destinationMods = MergeModsRadioButton.IsChecked == true
+                    ? JsonConvert.DeserializeObject<List<ServerTab.ModInfo>>(File.ReadAllText(destinationProfilePathLocal)) ?? new List<ServerTab.ModInfo>()
+                    : new List<ServerTab.ModInfo>();
             }
             catch (Exception ex)
             {
                 MessageBox.Show($"Failed to read mod files: {ex.Message}", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
+                throw;
             }
 
             if (MergeModsRadioButton.IsChecked == true)
@@ -294,6 +304,7 @@ namespace ASADedicatedManager
             catch (Exception ex)
             {
                 LogTextBox.AppendText("Failed to copy mods to " + destinationProfilePathLocal + ": " + ex.Message + "\n");
+                throw;
             }
         }
 
