@@ -186,6 +186,10 @@ namespace ASADedicatedManager
             // rescheduling below runs only after the check finishes.
             Application.Current.Dispatcher.Invoke(async () =>
             {
+                // While a check is running, the UI timer's ticks and the update timer find it
+                // and leave it to finish; it sets the next due time itself.
+                if (isChekingInProgress)
+                    return;
                 if (IsServerRunning)
                 {
                     await CheckManifestAndReact();
@@ -458,8 +462,9 @@ namespace ASADedicatedManager
                     int retryCount = 0;
                     JToken depot2430931 = null;
                     // Each attempt either fills currentManifest from the public gid or throws into
-                    // the catch below, which counts the failure and backs off.
-                    while (retryCount < 3 && depot2430931 == null)
+                    // the catch below, which counts the failure and backs off; the loop runs until
+                    // the gid is read, not merely the depot.
+                    while (retryCount < 3 && string.IsNullOrEmpty(currentManifest))
                     {
                         try
                         {
