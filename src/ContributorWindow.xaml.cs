@@ -93,18 +93,15 @@ namespace ASADedicatedManager
             {
                 if (disposing)
                 {
-                    // Dispose managed resources.
+                    // Dispose managed resources. The collections are the caller's own, so they
+                    // are only let go of, not cleared.
                     if (ListeDesDonateurs != null)
                     {
-                        // Clear acts on the caller's collection, so closing this window empties
-                        // the lists the caller passed in.
-                        ListeDesDonateurs.Clear();
                         ListeDesDonateurs = null;
                     }
 
                     if (ListeDesContributeursNonFinanciers != null)
                     {
-                        ListeDesContributeursNonFinanciers.Clear();
                         ListeDesContributeursNonFinanciers = null;
                     }
 

@@ -116,7 +116,7 @@ namespace ASADedicatedManager
                     Title: m.Groups[0].Value.Split('\n')[0],
                     Text: m.Groups[2].Value.Trim()
                 ))
-                .Where(note => includePreRelease ? note.Title.Contains("PRE") : note.Title.Contains("FINAL"))
+                .Where(note => note.Title.IndexOf("FINAL", StringComparison.OrdinalIgnoreCase) >= 0 || (includePreRelease && note.Title.IndexOf("PRE", StringComparison.OrdinalIgnoreCase) >= 0))
                 .ToArray();
         }
 

@@ -107,7 +107,7 @@ namespace ASADedicatedManager
             else
                 csvFilePath = System.IO.Path.Combine(baseDirectory, "WikiTemplate", "ArkWIKI_GameUserSettings_EN.csv");
 
-            // Failures while reading the CSV or rebuilding the controls are swallowed, so the
+            // Failures while reading the CSV or rebuilding the controls are shown, and the
             // language choice is still saved below even when the help text could not be shown.
             try
             {
@@ -116,8 +116,9 @@ namespace ASADedicatedManager
                 UpdateLabelControlDictionary();
                 ResetSearch();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show("Error loading the language file: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
             // The choice is kept in application settings, not in the server profile, despite the
@@ -161,16 +162,22 @@ namespace ASADedicatedManager
             else
                 csvFilePath = System.IO.Path.Combine(baseDirectory, "WikiTemplate", "ArkWIKI_Game_EN.csv");
 
-            // Unlike the GameUserSettings handler, errors here are not caught. A missing or
-            // unreadable CSV propagates out of the event handler, and the language is then not
-            // saved.
-            var descriptions = ReadDescriptionsFromCsvGame(csvFilePath);
+            // As in the GameUserSettings handler, a missing or unreadable CSV is shown, and the
+            // language is still saved.
+            try
+            {
+                var descriptions = ReadDescriptionsFromCsvGame(csvFilePath);
 
-            LoadIniSettingsAndCreateControlsGame(descriptions);
-            // The label lookup must be rebuilt after the controls are recreated, and before the
-            // search is reset, so that search works on the new controls.
-            UpdateLabelControlDictionaryGame();  // Met à jour la correspondance
-            ResetSearchGame();
+                LoadIniSettingsAndCreateControlsGame(descriptions);
+                // The label lookup must be rebuilt after the controls are recreated, and before the
+                // search is reset, so that search works on the new controls.
+                UpdateLabelControlDictionaryGame();  // Met à jour la correspondance
+                ResetSearchGame();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Error loading the language file: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
 
             if (sender is RadioButton)
             {

@@ -437,11 +437,20 @@ namespace ASADedicatedManager
             // Both loaders and their journals are removed before the ArkApi and Lib folders.
             // Removing the folders deletes every installed plugin and its config, including
             // Permissions config.json.
-            DisableExeLoaderFiles();
-            DisableDllLoaderFiles();
-            RemoveArkApiFolders();
+            // A file the running server holds stops the uninstall with a message; the checkboxes
+            // then show what is left.
+            try
+            {
+                DisableExeLoaderFiles();
+                DisableDllLoaderFiles();
+                RemoveArkApiFolders();
 
-            msBox.Show("Uninstallation of EXE, DLL and ArkApi folders completed.", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
+                msBox.Show("Uninstallation of EXE, DLL and ArkApi folders completed.", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
+            }
+            catch (Exception ex)
+            {
+                msBox.Show($"An error occurred during the uninstallation: {ex.Message}", "Uninstallation Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
             UpdateEnableAPICheckBox();
         }
 

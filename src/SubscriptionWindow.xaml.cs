@@ -168,14 +168,14 @@ namespace ASADedicatedManager
 
             token = Properties.Settings.Default.Token;
 
-            // With no saved token the login window opens and this one closes before any status
-            // request is made.
+            // With no saved token the login window opens and this one closes as soon as it is
+            // loaded, so the caller's Show still works; no status request is made.
             if (string.IsNullOrEmpty(token))
             {
                 MessageBox.Show("You need to log in.");
                 var login = new LoginWindow();
                 login.Show();
-                this.Close();
+                Loaded += (s, e) => this.Close();
                 return;
             }
 

@@ -136,6 +136,11 @@ namespace ASADedicatedManager
                 ShowMessageModAuto($"Unexpected error parsing RCON IP address: {parseEx.Message}", true);
                 return;
             }
+            if (ipAddress == null)
+            {
+                ShowMessageModAuto("Warning no RCON IP address is selected.", true);
+                return;
+            }
             _rconManager = new RconManager(ipAddress.ToString(), rconPort, rconPassword);
         }
 
