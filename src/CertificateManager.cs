@@ -32,12 +32,13 @@ namespace ASADedicatedManager
             // This folder path must match the one the other managers use under application data.
             string certFilePath = Path.Combine(folderPath, CertificateFileName);
 
-            // An existing file is reused as is; it is not checked for expiry, so once its one-year
-            // validity ends it keeps being loaded.
-            if (File.Exists(certFilePath))
+            // An existing file is reused while it is valid; once its one-year validity ends a new
+            // certificate is created, installed and saved over it.
+            X509Certificate2 existingCert = File.Exists(certFilePath) ? new X509Certificate2(certFilePath, CertificatePassword, X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet) : null;
+            if (existingCert != null && existingCert.NotAfter > DateTime.Now)
             {
                 // Load the certificate if it exists
-                return new X509Certificate2(certFilePath, CertificatePassword, X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
+                return existingCert;
             }
             else
             {
@@ -160,6 +161,13 @@ namespace ASADedicatedManager
                 CreateNoWindow = true,
                 Verb = "runas"
             };
+
+            // add does not replace a binding the port already has, such as one to an expired
+            // certificate, so that binding is removed first; on an unbound port this only fails.
+            using (Process deleteProcess = Process.Start(new ProcessStartInfo("netsh", $"http delete sslcert ipport={ipPort}") { UseShellExecute = false, CreateNoWindow = true }))
+            {
+                deleteProcess.WaitForExit();
+            }
 
             using (Process process = Process.Start(psi))
             {
