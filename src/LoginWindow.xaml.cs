@@ -28,6 +28,12 @@ namespace ASADedicatedManager
         /// </summary>
         private bool _isLoggingIn = false; // Flag to track if login is in progress
 
+        /// <summary>
+        /// Set while the window is hidden behind RegisterWindow, so that coming back clears the
+        /// flag that the register button set, and a running login keeps its own.
+        /// </summary>
+        private bool _isRegistering = false;
+
         public LoginWindow()
         {
             InitializeComponent();
@@ -51,9 +57,13 @@ namespace ASADedicatedManager
         protected override void OnActivated(EventArgs e)
         {
             base.OnActivated(e);
-            // Reactivation means no login dialog or other window is in front any more, so the flag
-            // is cleared and a manual close asks for confirmation again.
-            _isLoggingIn = false; // Reset the login process flag when the window is reactivated
+            // Coming back from registration clears the flag, so a manual close asks for
+            // confirmation again. A login that is still running keeps it until it ends.
+            if (_isRegistering)
+            {
+                _isRegistering = false;
+                _isLoggingIn = false; // Reset the login process flag when the window is reactivated
+            }
         }
 
         /// <summary>
@@ -690,6 +700,7 @@ namespace ASADedicatedManager
             // The flag is set so that hiding and later closing this window does not fire the exit
             // prompt; OnActivated clears it when the window comes back.
             _isLoggingIn = true;
+            _isRegistering = true;
             RegisterWindow registerWindow = new RegisterWindow(this);
             registerWindow.Show();
             this.Hide();

@@ -635,8 +635,9 @@ namespace ASADedicatedManager
                 }
                 else
                 {
-                    // Cancelling the dialog also leaves the combo box disabled.
-                    ProfilesComboBox.IsEnabled = false;
+                    // Cancelling the dialog keeps the combo box enabled only in copy mode, where
+                    // the source profile is still to be picked.
+                    ProfilesComboBox.IsEnabled = CreateCopyprofilebutton.Visibility == Visibility.Visible;
                 }
             }
         }

@@ -458,20 +458,20 @@ namespace ASADedicatedManager
 
         private void PvpCheckBoxGUS_Checked(object sender, RoutedEventArgs e)
         {
+            // Turning on one filter clears the other, so at most one is active; clearing it also
+            // fires its Unchecked handler, which turns search back on and filters again, so
+            // search is turned off after it.
+            PveCheckBoxGUS.IsChecked = false;
             // Search is turned off while a PvP or PvE filter is active, because hidden rows could
             // not be scrolled to.
             OnSearchClick.IsEnabled = false;
-            // Turning on one filter clears the other, so at most one is active; clearing it also
-            // fires its Unchecked handler, which turns search back on and filters again before
-            // this handler finishes.
-            PveCheckBoxGUS.IsChecked = false;
             FilterOptionsGUS(); 
         }
 
         private void PveCheckBoxGUS_Checked(object sender, RoutedEventArgs e)
         {
-            OnSearchClick.IsEnabled = false;
             PvpCheckBoxGUS.IsChecked = false;
+            OnSearchClick.IsEnabled = false;
             FilterOptionsGUS(); 
         }
 
@@ -731,8 +731,8 @@ namespace ASADedicatedManager
 
         private void StartStopTimerButton_Click(object sender, RoutedEventArgs e)
         {
-            // This flag tracks the button state, and it is set even when ConfigureAndStartTimer
-            // refuses because no interval was picked.
+            // This flag tracks the button state; it is set only when ConfigureAndStartTimer has
+            // started the timer.
             if (isTimeBasicrestartrRunning)
             {
                 BorderBasicSchedule.BorderBrush = new SolidColorBrush(Colors.DarkRed);
@@ -743,9 +743,9 @@ namespace ASADedicatedManager
             }
             else
             {
-                BorderBasicSchedule.BorderBrush = new SolidColorBrush(Colors.DarkGreen);
                 ConfigureAndStartTimer();
-                isTimeBasicrestartrRunning = true;
+                isTimeBasicrestartrRunning = timerBasicrestart.IsEnabled;
+                BorderBasicSchedule.BorderBrush = new SolidColorBrush(isTimeBasicrestartrRunning ? Colors.DarkGreen : Colors.DarkRed);
             }
         }
 

@@ -785,8 +785,9 @@ namespace ASADedicatedManager
                     ButtonSavePlayerStat.IsEnabled = true;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ShowMessageModAuto("Error removing the read-only attribute: " + ex.Message, true);
             }
         }
     }

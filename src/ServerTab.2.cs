@@ -228,7 +228,7 @@ namespace ASADedicatedManager
                 // Ensure port is correctly retrieved
                 if (string.IsNullOrEmpty(port) || string.IsNullOrEmpty(maxPlayers))
                 {
-                    System.Windows.MessageBox.Show("Port or maxPlayers is empty. Please check the GameUserSettings.ini", "Configuration Error", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    ShowMessageModAuto("Warning Port or maxPlayers is empty. Please check the GameUserSettings.ini", isAutomatic);
                     RemoveReadOnlyAttribute(gameUserSettingsFilePathReadOnly);
                     RemoveReadOnlyAttribute(gameFilePathReadOnly);
                     this.Dispatcher.Invoke(() =>

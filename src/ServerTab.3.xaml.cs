@@ -587,8 +587,9 @@ namespace ASADedicatedManager
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    ShowMessageModAuto("Error reading modInfos.json: " + ex.Message, true);
                 }
             }
         }
@@ -786,9 +787,9 @@ namespace ASADedicatedManager
 
                         if (folderBrowserDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                         {
-                            // This is a plain prefix test on the path text. A sibling folder whose
-                            // name starts with "Saved", such as "SavedOld", also passes.
-                            if (folderBrowserDialog.SelectedPath.StartsWith(shootergameSavedPath))
+                            // The prefix test ends with a separator, so a sibling folder whose
+                            // name starts with "Saved", such as "SavedOld", does not pass.
+                            if ((folderBrowserDialog.SelectedPath + "\\").StartsWith(shootergameSavedPath + "\\"))
                             {
                                 // For example, ...\Saved\MyCustomMap gives "MyCustomMap", which is
                                 // then rejoined to the Saved path.

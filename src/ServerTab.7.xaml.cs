@@ -498,7 +498,7 @@ namespace ASADedicatedManager {
                     !string.IsNullOrEmpty(lines[2])) {
                     string sessionName = lines[2].Trim('"');
                     try {
-                        var process = Process.GetProcessById(pid);
+                        using var process = Process.GetProcessById(pid);
                         // The PID and the start time are matched together because Windows can
                         // reuse a PID for an unrelated process. A matching process whose command
                         // line has a different session name still leads to a launch.

@@ -407,8 +407,10 @@ namespace ASADedicatedManager
         {
             // Each tick waits a further 5 seconds before checking, so a missing process is found 5
             // to 10 seconds after it ends. Ticks can overlap because this void async callback is
-            // not awaited by the timer.
+            // not awaited by the timer; a tick whose timer was stopped while it waited does nothing.
             await System.Threading.Tasks.Task.Delay(5000);
+            if (_processCheckTimer == null)
+                return;
             try
             {
                 if (!ProcessExists(this.serverProcessId))

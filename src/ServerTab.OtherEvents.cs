@@ -480,9 +480,11 @@ namespace ASADedicatedManager
             try
             {
                 using (var searcher = new ManagementObjectSearcher($"SELECT CommandLine FROM Win32_Process WHERE ProcessId = {pid}"))
+                using (var results = searcher.Get())
                 {
-                    foreach (System.Management.ManagementObject mo in searcher.Get())
-                        return mo["CommandLine"]?.ToString() ?? string.Empty;
+                    foreach (System.Management.ManagementObject mo in results)
+                        using (mo)
+                            return mo["CommandLine"]?.ToString() ?? string.Empty;
                 }
             }
             catch { }

@@ -679,6 +679,7 @@ namespace ASADedicatedManager
                 {
                     logRichTextBox.Document.Blocks.Clear();
                     LastCrashDateLabel.Content = "Last Crash: N/A";
+                    lastCrashFilePosition = 0;
                     return;
                 }
                 DateTime lastWriteTime = File.GetLastWriteTime(logFilePath);
@@ -688,6 +689,8 @@ namespace ASADedicatedManager
                 // writing.
                 using (FileStream fileStream = new FileStream(logFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
+                    // A file recreated shorter than the last read is read from its start.
+                    if (fileStream.Length < lastCrashFilePosition) lastCrashFilePosition = 0;
                     fileStream.Seek(lastCrashFilePosition, SeekOrigin.Begin);
                     using (StreamReader streamReader = new StreamReader(fileStream))
                     {

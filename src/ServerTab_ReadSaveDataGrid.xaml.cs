@@ -19,8 +19,8 @@ namespace ASADedicatedManager
         // Method to read INI files
         private void LoadDataFromIniFilItemMax()
         {
-            // Any failure while loading is swallowed with no message, so a bad file simply leaves
-            // the grid as it was. The refresh path below reports errors instead.
+            // A failure while loading leaves the grid as it was and is reported, as on the refresh
+            // path below.
             try
             {
                 string iniFilePath = Path.Combine(serverPath, @"ShooterGame\Saved\Config\WindowsServer\Game.ini");
@@ -44,8 +44,9 @@ namespace ASADedicatedManager
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show("Error reading Game.ini file: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
