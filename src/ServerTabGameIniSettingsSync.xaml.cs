@@ -624,10 +624,18 @@ namespace ASADedicatedManager
                 return;
             }
 
+            // A profile that fails has shown its own message; the success message below appears
+            // only when every profile was synced, otherwise the window stays open.
+            bool allSynchronized = true;
             foreach (var destFile in selectedDests)
             {
                 // Call the sync function, passing only the selected settings and special lines (when they are checked) for each profile
-                SyncSelectedSettings(selectedSettings.ToList(), selectedSpecialLines.ToList(), destFile);
+                allSynchronized &= SyncSelectedSettings(selectedSettings.ToList(), selectedSpecialLines.ToList(), destFile);
+            }
+            if (!allSynchronized)
+            {
+                MessageBox.Show("Some profiles could not be synchronized.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
 
             MessageBox.Show($"The selected settings have been synchronized.\nDon't forget to click on the reload button of the synchronized profile(s) to see the synchronization appear!", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -635,7 +643,7 @@ namespace ASADedicatedManager
             Close();
         }
 
-        private void SyncSelectedSettings(List<string> selectedSettings, List<string> selectedSpecialLines, string destinationFilePath)
+        private bool SyncSelectedSettings(List<string> selectedSettings, List<string> selectedSpecialLines, string destinationFilePath)
         {
             var parser = new FileIniDataParser();
             parser.Parser.Configuration.AllowDuplicateKeys = true;
@@ -663,8 +671,8 @@ namespace ASADedicatedManager
             {
                 MessageBox.Show("Failed to read the destination INI file: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 // A failure only abandons this one profile. SyncButton_Click continues with the
-                // remaining profiles and still shows the success message afterwards.
-                return;
+                // remaining profiles and then reports that not all were synced.
+                return false;
             }
 
             // Create a backup before making any further modifications
@@ -677,7 +685,7 @@ namespace ASADedicatedManager
             catch (Exception ex)
             {
                 MessageBox.Show("Failed to create a backup: " + ex.Message, "Backup Error", MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
+                return false;
             }
 
             // Isolation of Beacon sections to prevent them from modifications
@@ -732,7 +740,7 @@ namespace ASADedicatedManager
             catch (Exception ex)
             {
                 MessageBox.Show("Failed to parse the destination INI data: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
+                return false;
             }
 
             // Loop through each setting in selectedSettings
@@ -794,7 +802,9 @@ namespace ASADedicatedManager
             catch (Exception ex)
             {
                 MessageBox.Show("An error occurred while saving the file: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
             }
+            return true;
         }
 
         private void UpdateIniData(IniParser.Model.IniData data, string sectionName, string key, string value)

@@ -294,12 +294,19 @@ namespace ASADedicatedManager
             }
 
             // Profiles are synced one at a time, and a failure shows a message and moves on to the
-            // next one. The success message below appears even if some profiles failed.
+            // next one. The success message below appears only when every profile was synced;
+            // otherwise the window stays open.
+            bool allSynchronized = true;
             foreach (var profilePath in selectedProfiles)
             {
                 // A fresh copy of the set is passed to every profile. This keeps enumeration
                 // separate from the field that has the same name as the parameter.
-                SyncSelectedSettings(selectedSettings.ToList(), profilePath);
+                allSynchronized &= SyncSelectedSettings(selectedSettings.ToList(), profilePath);
+            }
+            if (!allSynchronized)
+            {
+                MessageBox.Show("Some profiles could not be synchronized.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
 
             MessageBox.Show("The selected settings have been synchronized.\nDon't forget to click on the reload button of the synchronized profile(s) to see the synchronization appear !", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -307,7 +314,7 @@ namespace ASADedicatedManager
         }
 
 
-        private void SyncSelectedSettings(List<string> selectedSettings, string destinationFilePath)
+        private bool SyncSelectedSettings(List<string> selectedSettings, string destinationFilePath)
         {
             FileIniDataParser parser = new FileIniDataParser();
             IniData destData;
@@ -334,7 +341,7 @@ namespace ASADedicatedManager
             catch (Exception ex)
             {
                 MessageBox.Show("Failed to read the destination INI file: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
+                return false;
             }
 
             // Avant de continuer avec le traitement, faire une sauvegarde du fichier de destination.
@@ -347,7 +354,7 @@ namespace ASADedicatedManager
             catch (Exception ex)
             {
                 MessageBox.Show("Failed to create a backup: " + ex.Message, "Backup Error", MessageBoxButton.OK, MessageBoxImage.Error);
-                return; // Arrêter si la sauvegarde ne réussit pas.
+                return false; // Arrêter si la sauvegarde ne réussit pas.
             }
 
             // Lines are read again after the backup, so the split works on the same contents that
@@ -439,7 +446,9 @@ namespace ASADedicatedManager
             catch (Exception ex)
             {
                 MessageBox.Show("An error occurred while saving the file: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
             }
+            return true;
         }
 
 
